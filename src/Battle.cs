@@ -768,7 +768,7 @@ public class Battle : MonoBehaviour {
 					
 					// Gives the AI's choice of held dice a moment on screen before its second
 					// roll.
-					LeanTween.delayedCall(1f, rollDices);
+					LeanTween.delayedCall(1f, () => rollDices());
 				
 				} else if (state == STATE.VISITOR_LASTROLL) {
 					startVisitorAttack();	

@@ -442,7 +442,7 @@ public class Card : MonoBehaviour
 		shakeTimer += time;
 	}
 
-	internal void select(bool isSelected, bool isTurn) {
+	internal void select(bool isSelected, bool isTurn = false) {
 		if(isSelected) {
 			glowParticles.Clear();
 			if(isTurn) {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Telsalia.Gram.Tower.Framework;
-using Telsalia.Gram.Unity;
-using Pdev.Glow11;
+using Data = Telsalia.Gram.Tower.Framework.Data;
 
 public class Dice : MonoBehaviour 
 {

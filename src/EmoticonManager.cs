@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using System;
 using Telsalia.Gram.Tower.Framework;
 
-public enum EmoticonSide
-{
-    HOME,
-    AWAY
-}
 public class EmoticonManager : MonoBehaviour
 {
     public EmoticonSide side;

@@ -50,7 +50,7 @@ public class FacebookFriendItem : MonoBehaviour {
 	}
 
 	private void OnButtonClick() {
-		Telsalia.Gram.Tower.Audio.Audio.Instance().PlayEffect(Telsalia.Gram.Tower.Audio.Effect.CLICK);
+		Audio.Instance().PlayEffect(Effect.CLICK);
 		if(buttonCallback != null)
 		{
 			buttonCallback(uID);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Telsalia.Gram.Tower.Framework.EventListeners;
 using Telsalia.Gram.Tower.Framework.ComLayer;
 using Telsalia.Gram.Tower.Framework.Data;
 using Telsalia.Gram.Tower.Framework.ComLayer.UO;

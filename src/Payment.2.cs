@@ -99,7 +99,7 @@ public partial class Payment : ManagerBase<Payment> {
 	void processOldPurchases(List<GooglePurchase> i_purchases) {
 		m_oldPromoPurchases = new List<GooglePurchase>();
 		foreach (GooglePurchase l_pur in i_purchases) {
-			Server.Instance().Request(new ValidateReceiptReq(l_pur), processOldPurchasesConfirm);
+			Server.Instance().Request(new ValidateReceiptReq(l_pur), processOldPurchasesConfirm, i_ex => Debug.LogError("Error confirming purchase: " + i_ex));
 		}
 	}
 	

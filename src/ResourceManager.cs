@@ -98,16 +98,16 @@ public class ResourceManager : ManagerBase<ResourceManager>
                 m_resources.m_resourceMap[SALT] += res.saltAmount;
                 updateCtx();
 
-                string msg = Manager<LocalizationMan>.Instance().GetValue("purchase_success_salt_msg", "" + res.saltAmount);
+                string msg = ManagerBase<LocalizationMan>.Instance().GetValue("purchase_success_salt_msg", "" + res.saltAmount);
 
                 if (res.cardReward != null)
                 {
-                    msg += Manager<LocalizationMan>.Instance().GetValue("purchase_success_card_reward_msg", "" + res.cardReward.m_level);
-                    Manager<DeckManager>.Instance().AddCard(res.cardReward);
+                    msg += ManagerBase<LocalizationMan>.Instance().GetValue("purchase_success_card_reward_msg", "" + res.cardReward.m_level);
+                    ManagerBase<DeckManager>.Instance().AddCard(res.cardReward);
                 }
                 msg += ".";
 
-                PopupPanel.Instance.showWarningPanel(Manager<LocalizationMan>.Instance().GetValue("purchase_success_title"), null,
+                PopupPanel.Instance.showWarningPanel(ManagerBase<LocalizationMan>.Instance().GetValue("purchase_success_title"), null,
                                                      msg, "Yay!");
                 RewardsView.Instance.Show(string.Empty, 0, (int)res.saltAmount, res.cardReward);
                 
@@ -123,8 +123,8 @@ public class ResourceManager : ManagerBase<ResourceManager>
 
     private void OnException(RemoteException i_exception)
     {
-        PopupPanel.Instance.showWarningPanel(Manager<LocalizationMan>.Instance().GetValue("purchase_error_title"), Manager<SyncManager>.Instance().RequestSync, 
-                                             Manager<LocalizationMan>.Instance().GetValue("purchase_error_desc"), null);
+        PopupPanel.Instance.showWarningPanel(ManagerBase<LocalizationMan>.Instance().GetValue("purchase_error_title"), ManagerBase<SyncManager>.Instance().RequestSync, 
+                                             ManagerBase<LocalizationMan>.Instance().GetValue("purchase_error_desc"), null);
         Debug.LogError("There was an error processing your request: " + i_exception);
     }
         

@@ -409,7 +409,7 @@ public class RoomManager : ManagerBase<RoomManager>
     private RoomManager()
     {
         m_rooms = new Dictionary<string, Room>();
-        Manager<PacketManager>.Instance().RegisterPacketListener("rm", OnRoomPacketReceived);
+        ManagerBase<PacketManager>.Instance().RegisterPacketListener("rm", OnRoomPacketReceived);
     }
 
     public Room JoinRoom(string i_roomId, Dictionary<string,string> i_userVar)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Telsalia.Gram.Tower.Framework;
-using Telsalia.Gram.Unity;
 
 
 class Scratch : MonoBehaviour {

@@ -38,7 +38,7 @@ public class SeasonManager: ManagerBase<SeasonManager>
         Context.Instance().RegisterManagerReset(loadFromCtx);        
 
         loadFromCtx();
-        Manager<PacketManager>.Instance().RegisterPacketListener("season", OnSeasonUpdated);
+        ManagerBase<PacketManager>.Instance().RegisterPacketListener("season", OnSeasonUpdated);
     }
 
     public SeasonDO GetCurrentSeason()

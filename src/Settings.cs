@@ -31,7 +31,7 @@ public class Settings : ManagerBase<Settings>
     public void SetLanguage(string i_lang)
     {
         m_settings.lang = i_lang;
-        Manager<LocalizationMan>.Instance().SetLang(i_lang);
+        ManagerBase<LocalizationMan>.Instance().SetLang(i_lang);
         updateSettings();
     }
 

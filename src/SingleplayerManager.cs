@@ -14,14 +14,14 @@ public class SingleplayerManager : ManagerBase<SingleplayerManager>
 
     public void WonSingleplayer()
     {
-        CardDO reward = Manager<CraftManager>.Instance().CraftRandomWinReward();
+        CardDO reward = ManagerBase<CraftManager>.Instance().CraftRandomWinReward();
         WonSingleplayerReq req = new WonSingleplayerReq();
         req.cardReward = reward;
-        int activeLevel = Mathf.Max(Manager<DeckManager>.Instance().GetActiveLevel() / 3, 1);
+        int activeLevel = Mathf.Max(ManagerBase<DeckManager>.Instance().GetActiveLevel() / 3, 1);
         req.saltAmount = activeLevel * SINGLEPLAYER_REWARD_SALT_COEF;
         req.shardAmount = activeLevel * SINGLEPLAYER_REWARD_SHARD_COEF;
-        req.shardRewardType = Manager<CraftManager>.Instance().GetRandomAvailableCardType();
-        req.winTimestamp = Tools.Time.CurrentTimeInMillis();
+        req.shardRewardType = ManagerBase<CraftManager>.Instance().GetRandomAvailableCardType();
+        req.winTimestamp = Telsalia.Gram.Tower.Framework.Tools.Time.CurrentTimeInMillis();
 
         Server.Instance().Request(req, OnWonSingleplayerResponse, OnException);
         
@@ -35,7 +35,7 @@ public class SingleplayerManager : ManagerBase<SingleplayerManager>
 
     public void LostSingleplayer()
     {
-        int activeLevel = Mathf.Max(Manager<DeckManager>.Instance().GetActiveLevel() / 3, 1);
+        int activeLevel = Mathf.Max(ManagerBase<DeckManager>.Instance().GetActiveLevel() / 3, 1);
         
 #if UNITY_EDITOR
 #else
@@ -50,15 +50,15 @@ public class SingleplayerManager : ManagerBase<SingleplayerManager>
         WonSingleplayerRes res = (WonSingleplayerRes)i_response;
         if (res.success)
         {
-            int activeLevel = Mathf.Max(Manager<DeckManager>.Instance().GetActiveLevel() / 3, 1);
+            int activeLevel = Mathf.Max(ManagerBase<DeckManager>.Instance().GetActiveLevel() / 3, 1);
             
-            Manager<UserManager>.Instance().AddXp(activeLevel * SINGLEPLAYER_REWARD_XP_COEF);
+            ManagerBase<UserManager>.Instance().AddXp(activeLevel * SINGLEPLAYER_REWARD_XP_COEF);
             if (res.cardReward != null)
             {
-                Manager<DeckManager>.Instance().AddCard(res.cardReward);
+                ManagerBase<DeckManager>.Instance().AddCard(res.cardReward);
             }
-            Manager<ResourceManager>.Instance().ChangeResource(ResourceManager.SALT, res.saltAmount);
-            Manager<ResourceManager>.Instance().ChangeResource(res.shardRewardType, res.shardAmount);
+            ManagerBase<ResourceManager>.Instance().ChangeResource(ResourceManager.SALT, res.saltAmount);
+            ManagerBase<ResourceManager>.Instance().ChangeResource(res.shardRewardType, res.shardAmount);
             RewardsView.Instance.Show(res.shardRewardType, (int)res.shardAmount, (int)res.saltAmount, res.cardReward);
         }
     }
@@ -72,13 +72,13 @@ public class SingleplayerManager : ManagerBase<SingleplayerManager>
         Analytics.sendEvent("singleplayer.start", null);
 #endif
 
-        Manager<LoadSceneManager>.Instance().loadScene(LoadSceneManager.BATTLE);
+        ManagerBase<LoadSceneManager>.Instance().loadScene(LoadSceneManager.BATTLE);
     }
 
     private void OnException(RemoteException i_exception)
     {
-        PopupPanel.Instance.showWarningPanel(Manager<LocalizationMan>.Instance().GetValue("single_battle_error"), Manager<SyncManager>.Instance().RequestSync, 
-                                             Manager<LocalizationMan>.Instance().GetValue("single_battle_desc"), null);
+        PopupPanel.Instance.showWarningPanel(ManagerBase<LocalizationMan>.Instance().GetValue("single_battle_error"), ManagerBase<SyncManager>.Instance().RequestSync, 
+                                             ManagerBase<LocalizationMan>.Instance().GetValue("single_battle_desc"), null);
         Debug.LogError("There was an error processing your request: " + i_exception);
     }
 }

@@ -209,7 +209,7 @@ public class Slot : MonoBehaviour {
 		else if (this.type == EnumSkill.HEAL) {
 			// Heals every living card on the slot owner's side, including the owner itself.
 			Card[] cards = null;
-			if(parent.side == EnumSide.HOME){
+			if(parent.side == Card.Side.HOME){
 				cards = Battle.instance.getHomeCards();
 			} else {
 				cards = Battle.instance.getVisitorCards();

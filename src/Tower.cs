@@ -1,7 +1,5 @@
 using UnityEngine;
-using Telsalia.Gram.Tower.Data;
 using Telsalia.Gram.Tower.Framework;
-using Telsalia.Gram.Tower.Data.DTO;
 
 public class Tower : MonoBehaviour
 {

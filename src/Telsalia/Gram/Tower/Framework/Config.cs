@@ -8,8 +8,8 @@ namespace Telsalia.Gram.Tower.Framework
 		public const bool ADJUST_SANDBOX = false;
 
 		//remote server setup
-		public static readonly String GAMESERVER = "game-server.example";
-		public static readonly String ANALYTICS_HOST = "analytics-server.example";
+		public static readonly String GAMESERVER = Environment.GetEnvironmentVariable("GAMESERVER") ?? "game-server.example";
+		public static readonly String ANALYTICS_HOST = Environment.GetEnvironmentVariable("ANALYTICS_HOST") ?? "analytics-server.example";
 		public static readonly string APPLICATION_STORE_ID = "YOUR_APP_STORE_ID";
 		public static readonly string APPLICATION_STORE_BUNDLEID = "YOUR_BUNDLE_ID";
 		

@@ -171,7 +171,7 @@ namespace Telsalia.Gram.Tower.Framework.ComLayer
 						Type t = _router.GetRequestTypeFromHandle(i.Request.h);
 						var policy = RequestAttribute.GetPolicy(t);
 
-						if (EnumRequestPolicy.DENY == policy)
+						if (EnumRequestPolicy.FORCE_ONLINE == policy)
 						{
 							var ex = new RemoteException();
 							ex.errorCode = 1000;
@@ -229,7 +229,7 @@ namespace Telsalia.Gram.Tower.Framework.ComLayer
 				// Make sure we are connected to the server
 				_queue.Enqueue( new PacketCallback( new Packet(i_request), i_success, i_exception));
 			}
-			else if (EnumRequestPolicy.DENY == policy)
+			else if (EnumRequestPolicy.FORCE_ONLINE == policy)
 			{
 				// When we aren't connected. Make sure we throw an exception if we couldn't
 				// handled locally AND we are offline.
