@@ -34,4 +34,8 @@ public partial class IABConfig : ManagerBase<IABConfig> {
 	public string GetAndroidKey() {
 		return androidKey;
 	}
+
+	public string GetCurrencyTypeFromSku(string i_sku) {
+		return i_sku.Split('_')[0].ToUpper();
+	}
 }

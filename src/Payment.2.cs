@@ -11,6 +11,15 @@ public partial class Payment : ManagerBase<Payment> {
 
 	Dictionary<string, int> m_productPrices;
 	int m_currentPurchases;
+	string m_productType;
+	string m_currencyType;
+	Action<string, GooglePurchase> m_purchase;
+	GooglePurchase m_purchaseAlreadyConfirmed;
+	Action<GooglePurchase> m_ok;
+
+	void Start() {
+		initInventory();
+	}
 
 	void initInventory() {
 		GoogleIAB.init(IABConfig.config.GetAndroidKey());

@@ -81,6 +81,16 @@ public class ResourceManager : ManagerBase<ResourceManager>
         }
         return ret;
     }
+
+    public CurrencyData GetCurrency(string i_type)
+    {
+        return new CurrencyData(i_type, GetResource(i_type));
+    }
+
+    public void AddMoney(long i_amount)
+    {
+        ChangeResource(SALT, i_amount);
+    }
 #endregion
 
     #region Server Interaction

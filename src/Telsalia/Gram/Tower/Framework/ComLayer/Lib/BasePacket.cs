@@ -1,0 +1,6 @@
+namespace Telsalia.Gram.Tower.Framework.ComLayer.Lib
+{
+	public class BasePacket
+	{
+	}
+}

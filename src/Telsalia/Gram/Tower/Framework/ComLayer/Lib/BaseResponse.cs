@@ -1,0 +1,7 @@
+namespace Telsalia.Gram.Tower.Framework.ComLayer.Lib
+{
+	public class BaseResponse
+	{
+		public bool success;
+	}
+}
