@@ -114,7 +114,7 @@ public static class GameHost {
 
 	/// <summary>What an active object shows: a label's text ([caption] on buttons), an input's value, a popup list.</summary>
 	static string Shown(GameObject i_go) {
-		if (i_go == null || !i_go.activeInHierarchy) {
+		if (i_go == null || !i_go.activeInHierarchy || i_go.transform.lossyScale.x == 0f) {
 			return null;
 		}
 		UIPopupList l_popup = i_go.GetComponent<UIPopupList>();

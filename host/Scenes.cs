@@ -43,7 +43,7 @@ static class Scenes {
 		l_init.CoverSprite = Prefabs.Obj("CoverSprite", l_go);
 		l_init.CoverSprite.AddComponent<UISprite>();
 		l_init.CoverSprite.SetActive(false);
-		Prefabs.Label(Prefabs.Obj("Logo", null), "LogoLabel", "Telsalia");
+		Prefabs.Obj("Logo", null).AddComponent<UISprite>();
 		LeanTween.delayedCall(1f, () => {
 			if (l_init != null) {
 				l_init.LogoTweenComplete();

@@ -16,8 +16,6 @@ namespace UnityEngine {
 		readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		public Shader shader;
 		public Color color = Color.white;
-		public Material() { }
-		public Material(Shader shader) { this.shader = shader; }
 		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
 		public float GetFloat(string propertyName) { return m_floats.TryGetValue(propertyName, out float l_v) ? l_v : 0f; }
 	}
@@ -40,7 +38,6 @@ namespace UnityEngine {
 	public class Light : Behaviour {
 		public float intensity = 1f;
 		public float range = 10f;
-		public Color color = Color.white;
 	}
 
 	public class AudioClip : Object {
@@ -75,8 +72,7 @@ namespace UnityEngine {
 		public AnimationClip clip { get; internal set; }
 		public string name { get; internal set; }
 		public bool enabled { get; set; }
-		public float time { get; set; }
-		public float length { get { return clip.length; } }
+		internal float time;
 	}
 
 	public class Animation : Behaviour, IEnumerable {
@@ -143,7 +139,6 @@ namespace UnityEngine {
 	public class ParticleSystem : Component {
 		public struct Particle {
 			public Vector3 position;
-			public Vector3 velocity;
 			public float lifetime;
 			public float startLifetime;
 			public Color color;
@@ -153,21 +148,16 @@ namespace UnityEngine {
 		float m_due;
 		public Color startColor = Color.white;
 		public float startLifetime = 1f;
-		public float startSpeed = 1f;
 		public bool enableEmission = true;
 		public float emissionRate = 10f;
-		public int maxParticles = 1000;
-		public bool isPlaying { get; private set; } = true;
-		public int particleCount { get { return m_particles.Count; } }
+		bool m_playing = true;
 
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { m_playing = true; }
 		public void Clear() { m_particles.Clear(); }
 
 		public void Emit(int count) {
-			for (int i = 0; i < count && m_particles.Count < maxParticles; i++)
-				m_particles.Add(new Particle { velocity = Random.insideUnitSphere * startSpeed, lifetime = startLifetime,
-					startLifetime = startLifetime, color = startColor });
+			for (int i = 0; i < count && m_particles.Count < 1000; i++)
+				m_particles.Add(new Particle { lifetime = startLifetime, startLifetime = startLifetime, color = startColor });
 		}
 
 		public int GetParticles(Particle[] particles) {
@@ -186,10 +176,9 @@ namespace UnityEngine {
 			for (int i = 0; i < m_particles.Count; i++) {
 				Particle l_p = m_particles[i];
 				l_p.lifetime = Math.Max(0f, l_p.lifetime - deltaTime);
-				l_p.position += l_p.velocity * deltaTime;
 				m_particles[i] = l_p;
 			}
-			if (!isPlaying || !enableEmission) return;
+			if (!m_playing || !enableEmission) return;
 			m_due += emissionRate * deltaTime;
 			int l_count = (int)m_due;
 			m_due -= l_count;

@@ -1,10 +1,15 @@
 // Stand-in for the Unity editor (namespace UnityEditor): EditorWindow, MenuItem and EditorUtility.DisplayDialog.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEditor {
 	public class EditorWindow : UnityEngine.Object {
+		static readonly Dictionary<Type, EditorWindow> s_open = new Dictionary<Type, EditorWindow>();
+
+		protected EditorWindow() { s_open[GetType()] = this; }
+
 		public static EditorWindow GetWindow(Type t, bool utility, string title) {
-			EditorWindow l_w = (EditorWindow)Activator.CreateInstance(t, true);
+			if (!s_open.TryGetValue(t, out EditorWindow l_w)) l_w = (EditorWindow)Activator.CreateInstance(t, true);
 			l_w.name = title;
 			return l_w;
 		}

@@ -62,7 +62,7 @@ namespace UnityEngine {
 				}
 			foreach (MonoBehaviour l_b in Behaviours()) if (l_b.m_started && Live(l_b)) Call(l_b, "Update", null);
 			foreach (Coroutine l_c in s_coroutines.ToArray()) {
-				if (l_c.m_done || l_c.m_frame == s_frame || !Live(l_c.m_owner)) continue;
+				if (l_c.m_done || l_c.m_frame == s_frame || !l_c.m_owner || !l_c.m_owner.gameObject.activeInHierarchy) continue;
 				if (l_c.m_wait is AsyncOperation l_op && !l_op.isDone) continue;
 				if (l_c.m_wait is Coroutine l_inner && !l_inner.m_done) continue;
 				Step(l_c);
@@ -188,7 +188,7 @@ namespace UnityEngine {
 				Object l_o = s_destroys[0];
 				s_destroys.RemoveAt(0);
 				if (l_o is GameObject l_go) DestroyTree(l_go);
-				else if (l_o is Component l_c && !(l_c is Transform) && l_c) DestroyComponent(l_c);
+				else if (l_o is Component l_c) { if (!(l_c is Transform) && l_c) DestroyComponent(l_c); }
 				else l_o.m_destroyed = true;
 			}
 		}
@@ -199,9 +199,9 @@ namespace UnityEngine {
 			foreach (Component l_c in go.m_components.ToArray()) if (!(l_c is Transform)) DestroyComponent(l_c);
 			Transform l_parent = go.transform.parent;
 			if (l_parent != null) l_parent.m_children.Remove(go.transform);
+			s_objects.Remove(go);
 			go.transform.m_destroyed = true;
 			go.m_destroyed = true;
-			s_objects.Remove(go);
 		}
 
 		static void DestroyComponent(Component c) {
