@@ -5,18 +5,13 @@ using Telsalia.Gram.Tower.Framework;
 using UnityEngine;
 
 public class LocalizationMan : ManagerBase<LocalizationMan> {
-	public static readonly string DEFAULT_LANG = "en";
+	private const string DEFAULT_LANG = "en";
 
 	private Dictionary<string, string> m_strings = new Dictionary<string, string>();
-	private string m_lang;
 
 	void Awake() {
 		string l_lang = Settings.Instance().GetLanguage();
 		SetLang(string.IsNullOrEmpty(l_lang) ? DEFAULT_LANG : l_lang);
-	}
-
-	public string GetLang() {
-		return m_lang;
 	}
 
 	public void SetLang(string i_lang) {
@@ -26,7 +21,6 @@ public class LocalizationMan : ManagerBase<LocalizationMan> {
 			return;
 		}
 		m_strings = JsonReader.Deserialize<Dictionary<string, string>>(File.ReadAllText(l_path));
-		m_lang = i_lang;
 		Localization.language = i_lang;
 	}
 

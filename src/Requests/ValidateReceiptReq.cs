@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using JsonFx;
 using Telsalia.Gram.Tower.Framework.ComLayer.Lib;
+using Telsalia.Gram.Tower.Framework.Data;
 
 namespace Requests
 {
@@ -24,9 +27,25 @@ namespace Requests
 		public GooglePurchase transaction;
 	}
 
+	/// <summary>
+	/// The status arrives as plain JSON values; its user entry is turned back into the UserDO that Payment reads.
+	/// </summary>
 	public class Response
 	{
-		public object status;
+		Dictionary<string, object> m_status;
+
+		public object status
+		{
+			get { return m_status; }
+			set
+			{
+				m_status = (Dictionary<string, object>)value;
+				if (m_status != null && m_status.ContainsKey(PaymentRequest.USER))
+				{
+					m_status[PaymentRequest.USER] = JsonReader.Deserialize<UserDO>(JsonWriter.Serialize(m_status[PaymentRequest.USER]));
+				}
+			}
+		}
 	}
 
 	public static class PaymentRequest

@@ -133,4 +133,23 @@ public class CoreTests {
 		Assert.Equal(1295, l_salt(86400));
 		Assert.Equal(17711, l_salt(86400 * 20));
 	}
+
+	[Fact]
+	public void AudioObeysTheSoundSwitches() {
+		Fresh();
+		Engine.RegisterPrefab("EffectDict", () => {
+			GameObject l_go = new GameObject("EffectDict");
+			l_go.AddComponent<EffectDict>().CLICK = new AudioClip { name = "CLICK" };
+			return l_go;
+		});
+		Audio.Instance().setScene(LoadSceneManager.KNIGHT);
+		Audio.Instance().PlayEffect(Effect.CLICK);
+		Settings.Instance().SetSndEffects(false);
+		Audio.Instance().PlayEffect(Effect.CLICK);
+		Audio.Instance().silenceAmbientUntilSceneChange();
+		Audio.Instance().setScene(LoadSceneManager.BATTLE);
+		Settings.Instance().SetSndAmbient(false);
+		Settings.Instance().SetSndAmbient(true);
+		Assert.Equal(new[] { "AMBIENT_2", "CLICK", "AMBIENT_4", "AMBIENT_4" }, AudioSource.Played);
+	}
 }
