@@ -134,6 +134,10 @@ public static class GameHost {
 		if (i_go.GetComponent<UIButton>() != null || (l_parent != null && l_parent.GetComponent<UIButton>() != null)) {
 			return "[" + l_text + "]";
 		}
+		Slot l_slot = l_parent != null ? l_parent.GetComponent<Slot>() : null;
+		if (l_slot != null && l_slot.GetDice() != null) {
+			return l_text + " (" + string.Join(" ", l_slot.GetDice()) + ")";
+		}
 		return l_text;
 	}
 

@@ -84,11 +84,11 @@ public class TutorialManager : MonoBehaviour {
 	/// </summary>
 	public static void rollDices() {
 		Dice[] l_dices = Battle.instance.dices;
+		List<SkillDO.DiceType> l_colors = instance.m_colors;
 		for (int i = 0; i < l_dices.Length; i++) {
 			if (l_dices[i] == null || l_dices[i].isFrozen()) {
 				continue;
 			}
-			List<SkillDO.DiceType> l_colors = instance.m_colors;
 			if (getStep() == Step.ROLL_DICE && i == HELD_DIE && l_colors.Count > 0) {
 				l_dices[i].rollToColor(l_colors[0]);
 			} else if (getStep() == Step.REROLL_DICE && i < l_colors.Count) {
