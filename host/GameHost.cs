@@ -66,6 +66,11 @@ public static class GameHost {
 				Run(float.Parse(l_arg, CultureInfo.InvariantCulture));
 				return "waited " + l_arg + " s";
 			case "menu": return Menu(l_arg);
+			case "debug": {
+				StringBuilder b = new StringBuilder();
+				foreach (var f in typeof(Battle).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)) { object v = f.GetValue(Battle.instance); b.Append(f.Name + "=" + (v is UnityEngine.Object o ? (o ? o.name : "null") : v) + "; "); }
+				foreach (Card c in Battle.instance.getHomeCards()) b.Append("\n" + c.name + " " + c.transform.position + " it=" + iTween.Count(c.gameObject));
+				return b.ToString(); }
 			case "quit":
 				Quit();
 				return "bye";
@@ -105,7 +110,7 @@ public static class GameHost {
 		if (l_scene == LoadSceneManager.BATTLE && Battle.instance != null) {
 			l_out.Append("battle: " + Battle.instance.state + ", dice:");
 			foreach (Dice l_dice in Engine.Objects.Select(l => l.GetComponent<Dice>()).Where(l => l != null).OrderBy(l => l.name)) {
-				l_out.Append(" " + l_dice.name + "=" + l_dice.getColor() + (l_dice.isFrozen() ? "(frozen)" : ""));
+				l_out.Append(" " + l_dice.name + "=" + l_dice.getColor() + (l_dice.isFrozen() ? "(frozen)" : "") + (l_dice.isRolling() ? "(rolling)" : ""));
 			}
 			l_out.Append("\n");
 		}

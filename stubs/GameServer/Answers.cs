@@ -183,6 +183,7 @@ namespace GameServerStandIn
 			m_client.MigrateTo = null;
 			m_user.m_profile.m_fbid = i_req.fbId;
 			m_users.SetFriendFbIds(m_user.m_id, i_req.friends);
+			m_server.TellFriends(m_user, 1);
 			l_res.friends = friends();
 			return l_res;
 		}
@@ -212,14 +213,18 @@ namespace GameServerStandIn
 			return l_summary;
 		}
 
-		private long paidSalt(GooglePurchase i_purchase)
+		private long paidSalt(GooglePurchase i_purchase, bool i_onlyOnce)
 		{
 			long l_salt;
 			if (i_purchase == null || i_purchase.purchaseState != GooglePurchase.GooglePurchaseState.purchased || string.IsNullOrEmpty(i_purchase.orderId)
 				|| i_purchase.productId == null || !long.TryParse(i_purchase.productId.Substring(i_purchase.productId.LastIndexOf('_') + 1), out l_salt)
-				|| !m_users.UseOrder(i_purchase.orderId))
+				|| (i_onlyOnce && !m_users.UseOrder(i_purchase.orderId)))
 			{
 				throw new RuleException("InvalidReceipt", "No paid purchase stands behind this receipt.");
+			}
+			if (!i_onlyOnce && !m_users.UseOrder(i_purchase.orderId))
+			{
+				return 0;
 			}
 			m_user.m_resources = Rules.AddResources(m_user.m_resources, Rules.SALT, l_salt);
 			return l_salt;
@@ -228,7 +233,7 @@ namespace GameServerStandIn
 		private BaseResponse purchase(GooglePurchase i_purchase)
 		{
 			PurchaseSaltRes l_res = new PurchaseSaltRes();
-			l_res.saltAmount = paidSalt(i_purchase);
+			l_res.saltAmount = paidSalt(i_purchase, true);
 			l_res.skuId = i_purchase.productId;
 			l_res.trxId = i_purchase.orderId;
 			l_res.cards = m_user.m_cards;
@@ -240,7 +245,7 @@ namespace GameServerStandIn
 		{
 			UserDO l_credit = new UserDO();
 			l_credit.m_id = m_user.m_id;
-			l_credit.m_money = paidSalt(i_purchase);
+			l_credit.m_money = paidSalt(i_purchase, false);
 			ValidateReceiptRes l_res = new ValidateReceiptRes();
 			l_res.transaction = i_purchase;
 			l_res.response = new Response();

@@ -67,7 +67,6 @@ namespace GameServerStandIn
 		private static TcpListener listen(int i_port, Action<TcpClient> i_serve)
 		{
 			TcpListener l_listener = new TcpListener(IPAddress.Loopback, i_port);
-			l_listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			l_listener.Start();
 			Thread l_accept = new Thread(() => {
 				try
@@ -165,6 +164,7 @@ namespace GameServerStandIn
 				{
 					BaseResponse l_response = new Answers(this, i_client, s_users, m_static).Answer(l_request);
 					answer(i_client, i_packet, l_response);
+					Console.WriteLine("[server] " + i_client.UserId + ": " + i_packet.h);
 				}
 				catch (RuleException l_refusal)
 				{
@@ -187,7 +187,7 @@ namespace GameServerStandIn
 			l_res.updateRequired = int.TryParse(Environment.GetEnvironmentVariable("MIN_VERSION"), out l_minVersion) && l_req.version < l_minVersion;
 			answer(i_client, i_packet, l_res);
 			Console.WriteLine("[server] " + l_user.m_id + " logged in (version " + l_req.version + ")");
-			tellFriends(l_user, 1);
+			TellFriends(l_user, 1);
 		}
 
 		private void dropped(Client i_client)
@@ -207,7 +207,7 @@ namespace GameServerStandIn
 			m_challenges.Remove(i_client);
 			if (i_client.UserId != null && Online(i_client.UserId) == 0)
 			{
-				tellFriends(s_users.Get(i_client.UserId), 0);
+				TellFriends(s_users.Get(i_client.UserId), 0);
 			}
 		}
 
@@ -361,7 +361,7 @@ namespace GameServerStandIn
 			i_client.MigrateTo = i_userId;
 		}
 
-		private void tellFriends(UserDO i_user, int i_online)
+		public void TellFriends(UserDO i_user, int i_online)
 		{
 			if (i_user.m_profile.m_fbid == null)
 			{

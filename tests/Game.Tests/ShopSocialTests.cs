@@ -32,12 +32,13 @@ public class ShopSocialTests : IDisposable {
 		m_server.Stop();
 	}
 
-	static string Prefs(string i_tutorialDone) {
+	// A fresh player file whose tutorial is done.
+	static string Prefs() {
 		string l_file = Path.Combine(Path.GetTempPath(), "shopsocial-" + Guid.NewGuid().ToString("N") + ".json");
 		Environment.SetEnvironmentVariable("PLAYERPREFS", l_file);
 		Engine.Reset();
 		FB.IsLoggedIn = false;
-		Context.Instance().Set(TutorialManager.DONE_KEY, i_tutorialDone, true);
+		Context.Instance().Set(TutorialManager.DONE_KEY, "true", true);
 		return l_file;
 	}
 
@@ -55,7 +56,7 @@ public class ShopSocialTests : IDisposable {
 
 	// A new player with the tutorial done, from the start to the knight's tower.
 	static void StartGame(string i_name) {
-		Prefs("true");
+		Prefs();
 		GameHost.Boot();
 		Until(() => GameHost.Do("type " + i_name).StartsWith("typed"));
 		Until(() => GameHost.Do("click Knight").StartsWith("clicked"));
@@ -78,12 +79,13 @@ public class ShopSocialTests : IDisposable {
 
 	[Fact]
 	public void FriendChallengedFromTheSocialPanel() {
-		string l_friendPrefs = Prefs("true");
+		string l_friendPrefs = Prefs();
 		ProcessStartInfo l_info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"));
 		l_info.RedirectStandardInput = true;
 		l_info.RedirectStandardOutput = true;
 		l_info.Environment["PLAYERPREFS"] = l_friendPrefs;
 		l_info.Environment["FB_USER"] = "fb-friend";
+		l_info.Environment["FB_FRIENDS"] = "fb-me";
 		StringBuilder l_seen = new StringBuilder();
 		m_other = Process.Start(l_info);
 		m_other.OutputDataReceived += (s, e) => { lock (l_seen) { l_seen.AppendLine(e.Data); } };
@@ -106,7 +108,7 @@ public class ShopSocialTests : IDisposable {
 		StartGame("Me" + DateTime.Now.Millisecond);
 		SocialPanel.Instance.Show();
 		GameHost.Do("click Connect");
-		Until(() => GameHost.Do("click Challenge " + l_name).StartsWith("clicked"));
+		Until(() => GameHost.Do("click Challenge " + l_name).StartsWith("clicked") && MultiplayerManager.Instance().GetActiveChallenge() != null);
 		Assert.Equal(l_name, MultiplayerManager.Instance().GetActiveChallenge().name);
 		Until(() => l_other("screen", "challenges you to a duel"));
 	}

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServerStandIn;
+using Telsalia.Gram.Tower.Framework;
+using UnityEngine;
+using Xunit;
+
+// Jobs 1 and 7 played through GameHost as a player types them, against the server stand-in on loopback.
+public class StartTests : IDisposable {
+
+	readonly GameServer m_server;
+
+	public StartTests() {
+		Environment.SetEnvironmentVariable("PLAYERPREFS", Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N") + ".json"));
+		Environment.SetEnvironmentVariable("GAMESERVER", "127.0.0.1");
+		Environment.SetEnvironmentVariable("ANALYTICS_HOST", "127.0.0.1");
+		m_server = GameServer.Start(Config.PORT, Config.ANALYTICS_PORT);
+	}
+
+	public void Dispose() {
+		Engine.Reset();
+		m_server.Stop();
+	}
+
+	static string Text(string i_key) {
+		return LocalizationMan.Instance().GetValue(i_key);
+	}
+
+	static bool Until(Func<bool> i_done, float i_seconds) {
+		for (float l_waited = 0f; !i_done(); l_waited += 0.1f) {
+			if (l_waited > i_seconds) {
+				return false;
+			}
+			GameHost.Run(0.1f);
+		}
+		return true;
+	}
+
+	static string Shows(string i_text, float i_seconds = 15f) {
+		Until(() => GameHost.Do("screen").Contains(i_text), i_seconds);
+		string l_screen = GameHost.Do("screen");
+		Assert.Contains(i_text, l_screen);
+		return l_screen;
+	}
+
+	static void StartToHome(string i_hero, int i_scene) {
+		GameHost.Boot();
+		Shows(Text("choose_name_title"));
+		GameHost.Do("type ab");
+		Shows(Text("invalid_name_char_count_desc"));
+		GameHost.Do("click " + Text("invalid_name_btn"));
+		Shows(Text("choose_name_title"));
+		GameHost.Do("type Tester" + new System.Random().Next(100000));
+		Shows(Text("character_select_title"));
+		Assert.StartsWith("tapped", GameHost.Do("tap " + i_hero + "Model"));
+		Assert.StartsWith("clicked", GameHost.Do("click " + Text("character_select_but_" + i_hero.ToLower())));
+		Assert.True(Until(() => Engine.SceneIndex == i_scene, 10f));
+		Shows("ResDisplaySALT");
+	}
+
+	// Job 1: a new player registers, is refused a too short name, picks a hero and lands in that hero's tower.
+	[Fact]
+	public void NewPlayerReachesTheTowerHome() {
+		StartToHome("Witch", LoadSceneManager.WITCH);
+		Assert.Equal(UserManager.WITCH, UserManager.Instance().GetCharacter());
+	}
+
+	static Dice[] AllDice() {
+		return Engine.Objects.Select(l => l.GetComponent<Dice>()).Where(l => l != null).OrderBy(l => l.name).ToArray();
+	}
+
+	static bool Settled(params Battle.STATE[] i_states) {
+		return i_states.Contains(Battle.instance.state) && AllDice().All(l => !l.isRolling());
+	}
+
+	static int Matches(Card i_card) {
+		return AllDice().Count(d => i_card.slots.Any(s => s.gameObject.activeSelf && s.GetDice().Contains(d.getColor())));
+	}
+
+	// Holds every die whose colour the attacking card's slots ask for, releases the others.
+	static void Hold(Card i_card) {
+		foreach (Dice l_dice in AllDice()) {
+			bool l_wanted = i_card.slots.Any(s => s.gameObject.activeSelf && s.GetDice().Contains(l_dice.getColor()));
+			if (l_wanted != l_dice.isFrozen()) {
+				GameHost.Do("tap " + l_dice.name);
+			}
+		}
+	}
+
+	// Job 7: a solo battle from the home: pick cards, flick the dice twice, hold dice, the AI's turns, game over,
+	// rewards on a win, back home.
+	[Fact]
+	public void SoloBattleIsPlayedToItsEnd() {
+		Context.Instance().Set(TutorialManager.DONE_KEY, "true", true);
+		StartToHome("Knight", LoadSceneManager.KNIGHT);
+		GameHost.Do("tap Battle");
+		GameHost.Do("click " + Text("battle_select_solo_btn"));
+		Assert.True(Until(() => Battle.instance != null && Settled(Battle.STATE.HOME_SELECTCARD), 15f));
+		int l_turns = 0;
+		while (Battle.instance.state != Battle.STATE.GAME_OVER) {
+			Card[] l_home = Battle.instance.getHomeCards();
+			Card[] l_away = Battle.instance.getVisitorCards();
+			Card l_attacker = l_home.Where(l => l.getHp() > 0).OrderByDescending(Matches).First();
+			Card l_target = l_away.Where(l => l.getHp() > 0).OrderBy(l => l.getHp()).First();
+			GameHost.Do("drag home" + (Array.IndexOf(l_home, l_attacker) + 1) + " away" + (Array.IndexOf(l_away, l_target) + 1));
+			GameHost.Run(1.2f);
+			Hold(l_attacker);
+			GameHost.Do("drag dice2 home2");
+			Assert.True(Until(() => Settled(Battle.STATE.HOME_LASTROLL, Battle.STATE.HOME_ATTACK), 5f), GameHost.Do("screen"));
+			Hold(l_attacker);
+			if (GameObject.Find("IndicatorButton") != null) {
+				GameHost.Do("tap IndicatorButton");
+			} else {
+				GameHost.Do("drag dice2 home2");
+			}
+			Assert.True(Until(() => Settled(Battle.STATE.HOME_SELECTCARD, Battle.STATE.GAME_OVER), 60f));
+			Assert.True(++l_turns < 40);
+		}
+		bool l_won = Battle.instance.getVisitorCards().All(l => l.getHp() <= 0);
+		Shows(Text(l_won ? "battle_win_btn" : "battle_loose_btn"), 5f);
+		GameHost.Do("click " + Text(l_won ? "battle_win_btn" : "battle_loose_btn"));
+		Assert.True(Until(() => Engine.SceneIndex == LoadSceneManager.KNIGHT, 10f));
+		if (l_won) {
+			Shows(Text("rewards_title"));
+		}
+	}
+}
