@@ -51,6 +51,14 @@ public static class GameHost {
 	}
 
 	public static string Do(string i_command) {
+		try {
+			return Command(i_command);
+		} catch (Exception e) {
+			return "[error] " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+		}
+	}
+
+	static string Command(string i_command) {
 		string l_line = i_command.Trim();
 		int l_space = l_line.IndexOf(' ');
 		string l_verb = l_space < 0 ? l_line : l_line.Substring(0, l_space);
@@ -66,11 +74,6 @@ public static class GameHost {
 				Run(float.Parse(l_arg, CultureInfo.InvariantCulture));
 				return "waited " + l_arg + " s";
 			case "menu": return Menu(l_arg);
-			case "debug": {
-				StringBuilder b = new StringBuilder();
-				foreach (var f in typeof(Battle).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)) { object v = f.GetValue(Battle.instance); b.Append(f.Name + "=" + (v is UnityEngine.Object o ? (o ? o.name : "null") : v) + "; "); }
-				foreach (Card c in Battle.instance.getHomeCards()) b.Append("\n" + c.name + " " + c.transform.position + " it=" + iTween.Count(c.gameObject));
-				return b.ToString(); }
 			case "quit":
 				Quit();
 				return "bye";

@@ -91,7 +91,7 @@ public class PopupPanel : UIPanel<PopupPanel> {
 	}
 
 	public void showPopup(string i_currencyType, object i_content, string i_smallImageUrl = null, string i_largeImageUrl = null) {
-		showWarningPanel(Text("purchase_popup_title"), null, Text("purchase_popup_desc", new List<string>() { Convert.ToString(i_content), i_currencyType }), null);
+		showWarningPanel(Text("purchase_popup_title"), null, Convert.ToString(i_content), null);
 	}
 
 	public void closePopup() {

@@ -95,7 +95,7 @@ public class ResourceManager : ManagerBase<ResourceManager>
 
     #region Server Interaction
 
-    private void OnPurchaseSaltResponse(BaseResponse i_response)
+    public void OnPurchaseSaltResponse(BaseResponse i_response)
     {
         PurchaseSaltRes res = (PurchaseSaltRes)i_response;
 
@@ -131,7 +131,7 @@ public class ResourceManager : ManagerBase<ResourceManager>
         }
     }
 
-    private void OnException(RemoteException i_exception)
+    public void OnException(RemoteException i_exception)
     {
         PopupPanel.Instance.showWarningPanel(ManagerBase<LocalizationMan>.Instance().GetValue("purchase_error_title"), ManagerBase<SyncManager>.Instance().RequestSync, 
                                              ManagerBase<LocalizationMan>.Instance().GetValue("purchase_error_desc"), null);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The two sound switches and the language (a UIPopupList carrying LanguageSelection); in battle
-/// also leaving the battle, which ends it as a loss.
+/// also leaving the battle, which ends it as a loss. The list's items are buttons (the opened list).
 /// </summary>
 public class SettingsPanel : UIPanel<SettingsPanel> {
 
@@ -27,6 +27,10 @@ public class SettingsPanel : UIPanel<SettingsPanel> {
 		m_language = l_list.AddComponent<UIPopupList>();
 		l_list.AddComponent<LanguageSelection>();
 		EventDelegate.Add(m_language.onChange, onLanguageChange);
+		foreach (string l_lang in Localization.knownLanguages) {
+			string l_choice = l_lang;
+			AddButton("Language_" + l_lang, l_lang, delegate { m_language.value = l_choice; });
+		}
 		m_leave = AddButton("LeaveButton", Text("settings_leave_battle_btn"), leaveBattle).gameObject;
 		AddButton("CloseButton", Text("panel_close_btn"), Hide);
 	}

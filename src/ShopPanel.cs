@@ -1,5 +1,4 @@
 using Telsalia.Gram.Tower.Framework;
-using Telsalia.Gram.Tower.Framework.ComLayer.Lib;
 using UnityEngine;
 
 /// <summary>
@@ -29,18 +28,10 @@ public class ShopPanel : UIPanel<ShopPanel> {
 	}
 
 	void buy(string i_sku) {
-		Payment.Instance().processPurchaseAsync(onConfirm, onCancel, delegate {}, i_sku, null, null);
+		Payment.Instance().processPurchaseAsync(ResourceManager.Instance().OnPurchaseSaltResponse, ResourceManager.Instance().OnException, delegate {}, i_sku, null, null);
 	}
 
 	void offerWall() {
-		Payment.Instance().ProcessPurchaseFyberAsync(onConfirm, onCancel, delegate {});
-	}
-
-	void onConfirm(BaseResponse i_res) {
-		ResourceManager.Instance().SendMessage("OnPurchaseSaltResponse", i_res);
-	}
-
-	void onCancel(RemoteException i_ex) {
-		ResourceManager.Instance().SendMessage("OnException", i_ex);
+		Payment.Instance().ProcessPurchaseFyberAsync(ResourceManager.Instance().OnPurchaseSaltResponse, ResourceManager.Instance().OnException, delegate {});
 	}
 }

@@ -65,9 +65,7 @@ public abstract class UIPanel<T> : MonoBehaviour where T : UIPanel<T> {
 	/// <summary>Removes every widget and builds the panel again (texts in the current language).</summary>
 	protected void Rebuild() {
 		foreach (GameObject l_child in m_children) {
-			l_child.SetActive(false);
-			l_child.transform.parent = null;
-			Destroy(l_child);
+			remove(l_child);
 		}
 		m_children.Clear();
 		m_rows.Clear();
@@ -117,14 +115,18 @@ public abstract class UIPanel<T> : MonoBehaviour where T : UIPanel<T> {
 	protected void ClearRows() {
 		foreach (GameObject l_row in m_rows) {
 			m_children.Remove(l_row);
-			l_row.SetActive(false);
-			l_row.transform.parent = null;
-			Destroy(l_row);
+			remove(l_row);
 		}
 		if (m_rows.Count > 0) {
 			m_nextY = m_rowsTop;
 		}
 		m_rows.Clear();
+	}
+
+	private static void remove(GameObject i_go) {
+		i_go.SetActive(false);
+		i_go.transform.parent = null;
+		Destroy(i_go);
 	}
 
 	protected UILabel AddLabel(string i_name, string i_text) {
@@ -145,7 +147,9 @@ public abstract class UIPanel<T> : MonoBehaviour where T : UIPanel<T> {
 		GameObject l_go = AddChild(i_parent, i_name);
 		l_go.AddComponent<UILabel>().text = i_caption;
 		UIButton l_button = l_go.AddComponent<UIButton>();
-		EventDelegate.Add(l_button.onClick, i_onClick);
+		if (i_onClick != null) {
+			EventDelegate.Add(l_button.onClick, i_onClick);
+		}
 		return l_button;
 	}
 

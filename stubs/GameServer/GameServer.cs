@@ -118,19 +118,22 @@ namespace GameServerStandIn
 				string l_line;
 				while ((l_line = l_reader.ReadLine()) != null)
 				{
-					Packet l_packet = JsonReader.Deserialize<Packet>(l_line);
-					lock (s_lock)
+					try
 					{
-						handle(l_client, l_packet);
+						Packet l_packet = JsonReader.Deserialize<Packet>(l_line);
+						lock (s_lock)
+						{
+							handle(l_client, l_packet);
+						}
+					}
+					catch (Exception l_ex)
+					{
+						Console.WriteLine("[server] bad packet from " + l_client.UserId + ": " + l_ex.Message);
 					}
 				}
 			}
-			catch (Exception l_ex)
+			catch (Exception)
 			{
-				if (!(l_ex is IOException) && !(l_ex is ObjectDisposedException))
-				{
-					Console.WriteLine("[server] " + l_ex);
-				}
 			}
 			i_tcp.Close();
 			lock (s_lock)
@@ -169,6 +172,10 @@ namespace GameServerStandIn
 				catch (RuleException l_refusal)
 				{
 					refuse(i_client, i_packet, l_refusal.Remote);
+				}
+				catch (Exception l_ex)
+				{
+					refuse(i_client, i_packet, new RemoteException("ServerError", l_ex.Message));
 				}
 			}
 		}
@@ -272,14 +279,14 @@ namespace GameServerStandIn
 		private void roomMessage(Client i_client, RoomMessage i_msg)
 		{
 			Room l_room;
-			if (!m_rooms.TryGetValue(i_msg.id ?? "", out l_room))
+			if (!m_rooms.TryGetValue(i_msg.id ?? "", out l_room) && i_msg.mt == RoomMessage.JOIN)
 			{
-				if (i_msg.mt != RoomMessage.JOIN)
-				{
-					return;
-				}
 				l_room = new Room(i_msg.id);
 				m_rooms[i_msg.id] = l_room;
+			}
+			if (l_room == null || (i_msg.mt != RoomMessage.JOIN && !l_room.Members.Contains(i_client)))
+			{
+				return;
 			}
 			i_msg.userId = i_client.UserId;
 			switch (i_msg.mt)
@@ -317,10 +324,7 @@ namespace GameServerStandIn
 					l_room.UserVars[i_client.UserId].Remove(i_msg.uvk);
 					break;
 			}
-			if (l_room.Members.Contains(i_client))
-			{
-				l_room.ToOthers(i_client, i_msg);
-			}
+			l_room.ToOthers(i_client, i_msg);
 		}
 
 		private void leave(Client i_client, Room i_room)

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Diagnostics;
 using System.Linq;
+using GameServerStandIn;
 using Telsalia.Gram.Tower.Framework;
 using Telsalia.Gram.Tower.Framework.Data;
 using UnityEngine;
@@ -83,5 +85,67 @@ public class PanelTests : IDisposable {
 		Assert.Contains("Picked 3 of 3", l_deck);
 		Assert.Contains("[1] BEAST (fable, level 1) | [Pick [1]]", l_deck);
 		Assert.Contains("[4] BEAST (fable, level 4) (picked)", l_deck);
+	}
+
+	static void Until(Func<bool> i_done) {
+		Stopwatch l_watch = Stopwatch.StartNew();
+		while (!i_done()) {
+			Assert.True(l_watch.Elapsed.TotalSeconds < 30, GameHost.Do("screen"));
+			GameHost.Step();
+		}
+	}
+
+	// A new knight, tutorial done, in the tower, on the server stand-in.
+	static GameServer StartInTower() {
+		Environment.SetEnvironmentVariable("GAMESERVER", "127.0.0.1");
+		Environment.SetEnvironmentVariable("ANALYTICS_HOST", "127.0.0.1");
+		GameServer l_server = GameServer.Start(Config.PORT, Config.ANALYTICS_PORT);
+		Context.Instance().Set(TutorialManager.DONE_KEY, "true", true);
+		GameHost.Boot();
+		Until(() => GameHost.Do("type P" + Guid.NewGuid().ToString("N").Substring(0, 8)).StartsWith("typed"));
+		Until(() => GameHost.Do("click Knight").StartsWith("clicked"));
+		Until(() => Engine.SceneIndex == LoadSceneManager.KNIGHT);
+		return l_server;
+	}
+
+	static int FreeCard() {
+		List<CardDO> l_cards = DeckManager.Instance().GetCardsByType("FABLE");
+		return l_cards.FindIndex(l => !DeckManager.Instance().IsActiveCard(l.m_id)) + 1;
+	}
+
+	// An active card is refused with a popup; a free one is disenchanted into rewards.
+	[Fact]
+	public void DisenchantRefusesAnActiveCard() {
+		GameServer l_server = StartInTower();
+		try {
+			int l_count = DeckManager.Instance().GetCards().Count;
+			GameHost.Do("tap Disenchant");
+			Click("Disenchant [1]");
+			Until(() => (Line("PopupPanel") ?? "").Contains(LocalizationMan.Instance().GetValue("disench_active_card_desc")));
+			Click("OK");
+			GameHost.Do("tap Disenchant");
+			Click("Disenchant [" + FreeCard() + "]");
+			Until(() => Line("RewardsView") != null);
+			Assert.Equal(l_count - 1, DeckManager.Instance().GetCards().Count);
+		} finally {
+			l_server.Stop();
+		}
+	}
+
+	// Three cards picked in the deck panel become the active deck the next battle takes.
+	[Fact]
+	public void DeckOfThreePickedBecomesActive() {
+		GameServer l_server = StartInTower();
+		try {
+			int l_free = FreeCard();
+			List<string> l_expected = DeckManager.Instance().GetCards().Select(l => l.m_id).Where((l, i) => i != 0 && (i == l_free - 1 || DeckManager.Instance().IsActiveCard(l))).ToList();
+			GameHost.Do("tap DeckManage");
+			Click("Pick [1]");
+			Click("Pick [" + l_free + "]");
+			Click("Confirm deck");
+			Until(() => DeckManager.Instance().GetActiveCards().Select(l => l.m_id).OrderBy(l => l).SequenceEqual(l_expected.OrderBy(l => l)));
+		} finally {
+			l_server.Stop();
+		}
 	}
 }

@@ -27,12 +27,18 @@ public class StartTests : IDisposable {
 		return LocalizationMan.Instance().GetValue(i_key);
 	}
 
-	static bool Until(Func<bool> i_done, float i_seconds) {
+	// Runs frames until i_done: in real time, or (i_fast, for the battle's own timing) as fast as they go.
+	static bool Until(Func<bool> i_done, float i_seconds, bool i_fast = false) {
 		for (float l_waited = 0f; !i_done(); l_waited += 0.1f) {
 			if (l_waited > i_seconds) {
 				return false;
 			}
-			GameHost.Run(0.1f);
+			if (!i_fast) {
+				GameHost.Run(0.1f);
+			}
+			for (int i = 0; i_fast && i < 3; i++) {
+				Engine.Frame(1f / 30f);
+			}
 		}
 		return true;
 	}
@@ -97,6 +103,7 @@ public class StartTests : IDisposable {
 		GameHost.Do("tap Battle");
 		GameHost.Do("click " + Text("battle_select_solo_btn"));
 		Assert.True(Until(() => Battle.instance != null && Settled(Battle.STATE.HOME_SELECTCARD), 15f));
+		Until(() => false, 1.5f, true);
 		int l_turns = 0;
 		while (Battle.instance.state != Battle.STATE.GAME_OVER) {
 			Card[] l_home = Battle.instance.getHomeCards();
@@ -104,20 +111,20 @@ public class StartTests : IDisposable {
 			Card l_attacker = l_home.Where(l => l.getHp() > 0).OrderByDescending(Matches).First();
 			Card l_target = l_away.Where(l => l.getHp() > 0).OrderBy(l => l.getHp()).First();
 			GameHost.Do("drag home" + (Array.IndexOf(l_home, l_attacker) + 1) + " away" + (Array.IndexOf(l_away, l_target) + 1));
-			GameHost.Run(1.2f);
+			Until(() => false, 1.2f, true);
 			Hold(l_attacker);
-			GameHost.Do("drag dice2 home2");
-			Assert.True(Until(() => Settled(Battle.STATE.HOME_LASTROLL, Battle.STATE.HOME_ATTACK), 5f), GameHost.Do("screen"));
+			GameHost.Do("drag dice2 360,100");
+			Assert.True(Until(() => Settled(Battle.STATE.HOME_LASTROLL, Battle.STATE.HOME_ATTACK), 5f, true), GameHost.Do("screen"));
 			Hold(l_attacker);
 			if (GameObject.Find("IndicatorButton") != null) {
 				GameHost.Do("tap IndicatorButton");
 			} else {
-				GameHost.Do("drag dice2 home2");
+				GameHost.Do("drag dice2 360,100");
 			}
-			Assert.True(Until(() => Settled(Battle.STATE.HOME_SELECTCARD, Battle.STATE.GAME_OVER), 60f));
+			Assert.True(Until(() => Settled(Battle.STATE.HOME_SELECTCARD, Battle.STATE.GAME_OVER), 60f, true));
 			Assert.True(++l_turns < 40);
 		}
-		bool l_won = Battle.instance.getVisitorCards().All(l => l.getHp() <= 0);
+		bool l_won = Battle.instance.getVisitorCards().All(l => l.getHp() <= 0);File.AppendAllText("/tmp/won.txt", l_won + " " + l_turns + "\n");
 		Shows(Text(l_won ? "battle_win_btn" : "battle_loose_btn"), 5f);
 		GameHost.Do("click " + Text(l_won ? "battle_win_btn" : "battle_loose_btn"));
 		Assert.True(Until(() => Engine.SceneIndex == LoadSceneManager.KNIGHT, 10f));
