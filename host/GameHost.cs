@@ -260,6 +260,7 @@ public static class GameHost {
 		if (l_gui != null) {
 			Engine.GuiClick = l_gui;
 			Step();
+			Step();
 			return "clicked GUI " + l_gui;
 		}
 		return "no button " + i_text;

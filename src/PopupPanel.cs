@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -94,14 +95,18 @@ public class PopupPanel : UIPanel<PopupPanel> {
 		showWarningPanel(Text("purchase_popup_title"), null, Convert.ToString(i_content), null);
 	}
 
+	/// <summary>Closes the matchmaking popup, open or waiting.</summary>
 	public void closePopup() {
-		if (m_current != null) {
+		m_waiting = new Queue<Popup>(m_waiting.Where(l => !l.m_isQueue));
+		if (m_current != null && m_current.m_isQueue) {
 			close(m_current);
 		}
 	}
 
 	public override void Hide() {
-		closePopup();
+		if (m_current != null) {
+			close(m_current);
+		}
 	}
 
 	private void enqueue(Popup i_popup) {

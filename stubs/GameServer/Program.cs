@@ -1,7 +1,5 @@
 // Stand-in for the game's server process: starts the loopback server on Config.PORT (analytics on ANALYTICS_PORT) and
-// runs until stdin closes (never when stdin is /dev/null) or the process is killed.
-using System;
-using System.IO;
+// runs until the process is stopped.
 using System.Threading;
 using Telsalia.Gram.Tower.Framework;
 
@@ -11,15 +9,8 @@ namespace GameServerStandIn
 	{
 		public static void Main(string[] i_args)
 		{
-			GameServer l_server = GameServer.Start(Config.PORT, Config.ANALYTICS_PORT);
-			if (new FileInfo("/proc/self/fd/0").LinkTarget == "/dev/null")
-			{
-				Thread.Sleep(Timeout.Infinite);
-			}
-			while (Console.In.ReadLine() != null)
-			{
-			}
-			l_server.Stop();
+			GameServer.Start(Config.PORT, Config.ANALYTICS_PORT);
+			Thread.Sleep(Timeout.Infinite);
 		}
 	}
 }

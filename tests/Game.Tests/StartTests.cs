@@ -43,6 +43,10 @@ public class StartTests : IDisposable {
 		return true;
 	}
 
+	static void Pass(float i_seconds) {
+		Until(() => false, i_seconds, true);
+	}
+
 	static string Shows(string i_text, float i_seconds = 15f) {
 		Until(() => GameHost.Do("screen").Contains(i_text), i_seconds);
 		string l_screen = GameHost.Do("screen");
@@ -57,7 +61,7 @@ public class StartTests : IDisposable {
 		Shows(Text("invalid_name_char_count_desc"));
 		GameHost.Do("click " + Text("invalid_name_btn"));
 		Shows(Text("choose_name_title"));
-		GameHost.Do("type Tester" + new System.Random().Next(100000));
+		GameHost.Do("type T" + Guid.NewGuid().ToString("N").Substring(0, 8));
 		Shows(Text("character_select_title"));
 		Assert.StartsWith("tapped", GameHost.Do("tap " + i_hero + "Model"));
 		Assert.StartsWith("clicked", GameHost.Do("click " + Text("character_select_but_" + i_hero.ToLower())));
@@ -103,7 +107,7 @@ public class StartTests : IDisposable {
 		GameHost.Do("tap Battle");
 		GameHost.Do("click " + Text("battle_select_solo_btn"));
 		Assert.True(Until(() => Battle.instance != null && Settled(Battle.STATE.HOME_SELECTCARD), 15f));
-		Until(() => false, 1.5f, true);
+		Pass(1.5f);
 		int l_turns = 0;
 		while (Battle.instance.state != Battle.STATE.GAME_OVER) {
 			Card[] l_home = Battle.instance.getHomeCards();
@@ -111,7 +115,7 @@ public class StartTests : IDisposable {
 			Card l_attacker = l_home.Where(l => l.getHp() > 0).OrderByDescending(Matches).First();
 			Card l_target = l_away.Where(l => l.getHp() > 0).OrderBy(l => l.getHp()).First();
 			GameHost.Do("drag home" + (Array.IndexOf(l_home, l_attacker) + 1) + " away" + (Array.IndexOf(l_away, l_target) + 1));
-			Until(() => false, 1.2f, true);
+			Pass(1.2f);
 			Hold(l_attacker);
 			GameHost.Do("drag dice2 360,100");
 			Assert.True(Until(() => Settled(Battle.STATE.HOME_LASTROLL, Battle.STATE.HOME_ATTACK), 5f, true), GameHost.Do("screen"));
@@ -124,7 +128,7 @@ public class StartTests : IDisposable {
 			Assert.True(Until(() => Settled(Battle.STATE.HOME_SELECTCARD, Battle.STATE.GAME_OVER), 60f, true));
 			Assert.True(++l_turns < 40);
 		}
-		bool l_won = Battle.instance.getVisitorCards().All(l => l.getHp() <= 0);File.AppendAllText("/tmp/won.txt", l_won + " " + l_turns + "\n");
+		bool l_won = Battle.instance.getVisitorCards().All(l => l.getHp() <= 0);
 		Shows(Text(l_won ? "battle_win_btn" : "battle_loose_btn"), 5f);
 		GameHost.Do("click " + Text(l_won ? "battle_win_btn" : "battle_loose_btn"));
 		Assert.True(Until(() => Engine.SceneIndex == LoadSceneManager.KNIGHT, 10f));
