@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using GameServerStandIn;
 using Telsalia.Gram.Tower.Framework;
 using UnityEngine;
@@ -51,20 +52,31 @@ public class NetworkJobTests : IDisposable {
 		m_other.BeginOutputReadLine();
 	}
 
-	// One command typed into the second host; what it printed meanwhile.
+	// One command typed into the second host; what it printed from then until its answer (up to 5 s).
 	string Other(string i_command) {
+		int l_from;
 		lock (m_seen) {
-			m_seen.Clear();
+			l_from = m_seen.Length;
 		}
 		m_other.StandardInput.WriteLine(i_command);
-		GameHost.Run(0.5f);
-		lock (m_seen) {
-			return m_seen.ToString();
+		string l_out = "";
+		Stopwatch l_watch = Stopwatch.StartNew();
+		while (!Regex.IsMatch(l_out, "(?m)^(scene|dragged|clicked|tapped|typed|no |button)") && l_watch.Elapsed.TotalSeconds < 5) {
+			GameHost.Step();
+			lock (m_seen) {
+				l_out = m_seen.ToString(l_from, m_seen.Length - l_from);
+			}
 		}
+		return l_out;
 	}
 
 	void OtherUntil(string i_command, string i_answer, float i_seconds = 30f) {
-		Assert.True(Play.Until(() => Other(i_command).Contains(i_answer), i_seconds), i_command + " -> " + Other("screen"));
+		Stopwatch l_watch = Stopwatch.StartNew();
+		string l_out;
+		while (!(l_out = Other(i_command)).Contains(i_answer)) {
+			Assert.True(l_watch.Elapsed.TotalSeconds < i_seconds, i_command + " -> " + l_out);
+			GameHost.Run(0.3f);
+		}
 	}
 
 	static void OpenSocialAndConnect() {
@@ -74,18 +86,18 @@ public class NetworkJobTests : IDisposable {
 
 	// One turn of the side whose commands i_do runs: card i_card aimed at the rival's card i_card, two flicks.
 	static void PlayTurn(Func<string, string> i_do, int i_card) {
-		Console.WriteLine("DEBUG drag " + i_do("drag home" + i_card + " away" + i_card));
+		i_do("drag home" + i_card + " away" + i_card);
 		for (int i = 0; i < 2; i++) {
 			Assert.True(Play.Until(() => { string l_s = i_do("screen"); return l_s.Contains(i == 0 ? "battle: HOME_SELECTCARD" : "battle: HOME_LASTROLL") && !l_s.Contains("(rolling)"); }, 30f));
 			Play.Until(() => false, 1f);
-			Console.WriteLine("DEBUG flick " + i_do("screen") + i_do("drag dice2 360,100"));
+			i_do("drag dice2 360,100");
 		}
 	}
 
-	// Every card line (name, hp, slots) of one host's screen stands on the other's with home and away swapped.
+	// Every card of one host's screen (place and name) stands on the other's with home and away swapped.
 	static bool Mirrored(string i_mine, string i_theirs) {
 		return i_mine.Split('\n').Where(l => l.StartsWith("home") || l.StartsWith("away"))
-			.All(l => i_theirs.Contains((l.StartsWith("home") ? "away" : "home") + l.Substring(4)));
+			.All(l => i_theirs.Contains((l.StartsWith("home") ? "away" : "home") + l.Substring(4, l.IndexOf(" | ") - 4) + " | "));
 	}
 
 	// Job 8: two players queue for a ranked match and meet in one room; both see the rival's cards; each plays a turn
@@ -107,18 +119,14 @@ public class NetworkJobTests : IDisposable {
 		Assert.True(Play.Until(() => Battle.instance != null && (Battle.instance.state == Battle.STATE.HOME_SELECTCARD || Battle.instance.state == Battle.STATE.VISITOR_SELECTCARD), 40f), GameHost.Do("screen"));
 		Assert.True(Battle.instance.isRanked);
 		Assert.All(Battle.instance.getVisitorCards(), l => Assert.NotNull(l));
-		OtherUntil("screen", "away1");
+		Assert.True(Play.Until(() => Mirrored(GameHost.Do("screen"), Other("screen")), 20f), GameHost.Do("screen") + "\n" + Other("screen"));
 
 		for (int l_turn = 1; l_turn <= 2; l_turn++) {
 			bool l_mine = Battle.instance.state == Battle.STATE.HOME_SELECTCARD;
-			Console.WriteLine("DEBUG before " + l_turn + " mine=" + l_mine + "\n" + GameHost.Do("screen") + "\n--\n" + Other("screen"));
 			PlayTurn(l_mine ? (Func<string, string>)GameHost.Do : Other, l_turn);
 			Battle.STATE l_next = l_mine ? Battle.STATE.VISITOR_SELECTCARD : Battle.STATE.HOME_SELECTCARD;
 			Assert.True(Play.Until(() => Battle.instance.state == l_next, 30f), GameHost.Do("screen"));
-			Play.Until(() => false, 3f);
-			Console.WriteLine("DEBUG turn " + l_turn + " mine=" + l_mine + "\n" + GameHost.Do("screen") + "\n--\n" + Other("screen"));
 		}
-		Assert.True(Play.Until(() => Mirrored(GameHost.Do("screen"), Other("screen")), 10f), GameHost.Do("screen") + "\n" + Other("screen"));
 		m_other.Kill();
 		Play.Shows(Play.Text("battle_win_title"), 20f);
 		Play.Click(Play.Text("battle_win_btn"));

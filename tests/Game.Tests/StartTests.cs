@@ -1,10 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
 using GameServerStandIn;
 using Telsalia.Gram.Tower.Framework;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Jobs 1 and 7 played through GameHost as a player types them, against the server stand-in on loopback.
 public class StartTests : IDisposable {
@@ -12,61 +12,12 @@ public class StartTests : IDisposable {
 	readonly GameServer m_server;
 
 	public StartTests() {
-		Environment.SetEnvironmentVariable("PLAYERPREFS", Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N") + ".json"));
-		Environment.SetEnvironmentVariable("GAMESERVER", "127.0.0.1");
-		Environment.SetEnvironmentVariable("ANALYTICS_HOST", "127.0.0.1");
-		m_server = GameServer.Start(Config.PORT, Config.ANALYTICS_PORT);
+		m_server = Play.Serve("start");
 	}
 
 	public void Dispose() {
 		Engine.Reset();
 		m_server.Stop();
-	}
-
-	static string Text(string i_key) {
-		return LocalizationMan.Instance().GetValue(i_key);
-	}
-
-	// Runs frames until i_done: in real time, or (i_fast, for the battle's own timing) as fast as they go.
-	static bool Until(Func<bool> i_done, float i_seconds, bool i_fast = false) {
-		for (float l_waited = 0f; !i_done(); l_waited += 0.1f) {
-			if (l_waited > i_seconds) {
-				return false;
-			}
-			if (!i_fast) {
-				GameHost.Run(0.1f);
-			}
-			for (int i = 0; i_fast && i < 3; i++) {
-				Engine.Frame(1f / 30f);
-			}
-		}
-		return true;
-	}
-
-	static void Pass(float i_seconds) {
-		Until(() => false, i_seconds, true);
-	}
-
-	static string Shows(string i_text, float i_seconds = 15f) {
-		Until(() => GameHost.Do("screen").Contains(i_text), i_seconds);
-		string l_screen = GameHost.Do("screen");
-		Assert.Contains(i_text, l_screen);
-		return l_screen;
-	}
-
-	static void StartToHome(string i_hero, int i_scene) {
-		GameHost.Boot();
-		Shows(Text("choose_name_title"));
-		GameHost.Do("type ab");
-		Shows(Text("invalid_name_char_count_desc"));
-		GameHost.Do("click " + Text("invalid_name_btn"));
-		Shows(Text("choose_name_title"));
-		GameHost.Do("type T" + Guid.NewGuid().ToString("N").Substring(0, 8));
-		Shows(Text("character_select_title"));
-		Assert.StartsWith("tapped", GameHost.Do("tap " + i_hero + "Model"));
-		Assert.StartsWith("clicked", GameHost.Do("click " + Text("character_select_but_" + i_hero.ToLower())));
-		Assert.True(Until(() => Engine.SceneIndex == i_scene, 10f));
-		Shows("ResDisplaySALT");
 	}
 
 	// Job 1: a new player registers, is refused a too short name, picks a hero and lands in that hero's tower.
