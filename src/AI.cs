@@ -59,7 +59,7 @@ public class AI
         // are only picked when no living card scores above 0.
         float[] opCardW = new float[m_opponentCards.Length];
         float maxOpCardW = 0;
-        int maxOpCardI = -1; 
+        int maxOpCardI = 0; 
 
         for (int i = 0; i < m_opponentCards.Length; i++)
         {

@@ -221,7 +221,8 @@ public class Battle : MonoBehaviour {
 				if (diceRandom == null) {
 					// Both PVP clients seed from the same room ID, so they draw the same dice
 					// sequence; the first call fixes the seed for the rest of the battle.
-					string roomID = Convert.ToInt64(Battle.ROOMID, 16).ToString();
+					// Only its last 16 hex digits are read, so a 24-digit ID fits an Int64.
+					string roomID = Convert.ToInt64(Battle.ROOMID.Substring(Math.Max(0, Battle.ROOMID.Length - 16)), 16).ToString();
 					// Keeps at most the last six decimal digits so the seed fits Convert.ToInt32.
 					// A hex ID that parses to 1234567890 gives "567890".
 					roomID = roomID.Substring(Math.Max(0, roomID.Length - 6), Math.Min(roomID.Length, 6));

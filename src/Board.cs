@@ -79,6 +79,7 @@ public class Board : MonoBehaviour {
 			return;
 		}
 		Message m = ((Message)messages [0]);
+		messages.RemoveAt(0);
 		string msg = m.msg;
 		float time = m.time;
 
@@ -97,10 +98,6 @@ public class Board : MonoBehaviour {
 		if (m.action != null)
 			m.action.Invoke ();
 
-
-		// Removed before display, so a message queued by the action above lands behind the
-		// remaining ones.
-		messages.RemoveAt(0);
 
 		displayMessage (msg);
 	}

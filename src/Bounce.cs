@@ -67,9 +67,8 @@ public class Bounce : MonoBehaviour {
         }
         var dist = Vector3.Distance(gameObject.transform.position, CAMERATARGET.transform.position);
         // 1 when the camera is square on (dist == minDist), 0 at maxDist; beyond maxDist it goes
-        // negative inside Abs, so the cutoff test below only catches values above 1 (dist past
-        // 2*maxDist - minDist).
-        var factor = Mathf.Abs(1.0f - (dist - minDist) / range);
+        // negative, which the cutoff test below catches.
+        var factor = 1.0f - (dist - minDist) / range;
 
         if (factor < 0 || factor > 1) {
             cutoff = true;
@@ -79,7 +78,7 @@ public class Bounce : MonoBehaviour {
 
         if (tweenPhase == TweenPhase.STABLE && !cutoff && IsActive) {
             // The 3 s wait only accumulates while stable, active and in range; the else branch
-            // resets it on cutoff.
+            // resets it on cutoff or while inactive.
             if (!timer.IsRunning) timer.Start();
             if (timer.ElapsedMilliseconds > 3000) {
                 // Hop height scales with the factor, so a fully square-on view jumps JUMP_AMT and
@@ -171,7 +170,7 @@ public class Bounce : MonoBehaviour {
             }
         } else {
             // cutoff
-            if (cutoff && timer.IsRunning) {
+            if ((cutoff || !IsActive) && timer.IsRunning) {
                 timer.Stop();
                 timer.Reset();
             }

@@ -15,6 +15,7 @@ public class CameraController : MonoBehaviour {
     private float lastPos;
     private bool dragging = false;
     private float accumulatedMovement = 0;
+    private bool moved = false;
 
     private Camera guiCamera;
 
@@ -58,9 +59,10 @@ public class CameraController : MonoBehaviour {
     private void OnMouseUp() {
         dragging = false;
         // A release with no drag movement and no UI press counts as a tap.
-        if (accumulatedMovement == 0 && !uiActive) {
+        if (accumulatedMovement == 0 && !moved && !uiActive) {
             touchTrigger();
         }
+        moved = false;
     }
 
     private void touchTrigger() {
@@ -108,6 +110,8 @@ public class CameraController : MonoBehaviour {
         // A still finger zeroes the momentum, so holding a drag without moving stops the scroll.
         if (Mathf.Abs(diff) < .005) {
             accumulatedMovement = 0;
+        } else {
+            moved = true;
         }
         lastPos = currPos;
     }

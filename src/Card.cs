@@ -84,8 +84,8 @@ public class Card : MonoBehaviour
 				int angleX = UnityEngine.Random.Range(-20, 20);
 				if(isVisitor) {
 					// This mirrors the spread for the visitor side, which faces the other way: 10
-					// becomes 170 and -10 becomes -190, which is the same as 170.
-					angleX = angleX > 0 ? 180 - angleX : -180 + angleX;
+					// becomes 170 and -10 becomes -170.
+					angleX = angleX > 0 ? 180 - angleX : -180 - angleX;
 				}
 				trail.transform.rotation = Quaternion.Euler(angleY, angleX, 0);
 				trail.init(this, new Vector3(originalPos.x + UnityEngine.Random.Range(-0.5f, 0.5f), 2.5f, originalPos.z - (isHome ? 2 : -2)), card);

@@ -176,7 +176,7 @@ public class CraftManager : ManagerBase<CraftManager> {
                     CompleteCardReq request = new CompleteCardReq();
                     request.adjustment = this.getAdjustment(data, this.m_crafting[i_typeKey].m_craftTargetLevel);
                     request.type = i_typeKey;
-					request.requestCard = craftRandomCard(getType(i_typeKey, data), Math.Min(9,Math.Max(this.m_crafting[i_typeKey].m_craftTargetLevel + request.adjustment, 1)));
+					request.requestCard = craftRandomCard(i_typeKey, Math.Min(9,Math.Max(this.m_crafting[i_typeKey].m_craftTargetLevel + request.adjustment, 1)));
                     request.completeTime = Time.CurrentTimeInMillis();
                     Server.Instance().Request(request, this.OnCardCompleteResponse, this.OnException);
                     ManagerBase<NotificationManager>.Instance().CancelCardCraft(i_typeKey);

@@ -289,7 +289,7 @@ public class EmoticonManager : MonoBehaviour
                 // The AWAY bubble is flipped to point the other way, and the label is turned back
                 // so its text reads forward.
                 SpeechBubble.transform.Rotate(new Vector3(0, 180, 0));
-                SpeechLabel.transform.Rotate(new Vector3(180, 180, 180));
+                SpeechLabel.transform.Rotate(new Vector3(0, 180, 0));
             }
             sideMultiplier = -1;
         }
@@ -297,8 +297,8 @@ public class EmoticonManager : MonoBehaviour
         {
             SpeechBubble.transform.position = new Vector3(EmoticonDefault.transform.position.x - 2 * localScaleVal, EmoticonDefault.transform.position.y, EmoticonDefault.transform.position.z + 2 * localScaleVal);
             if (sideMultiplier == 0) {
-                SpeechBubble.transform.rotation = new Quaternion(0,0,0,0);
-                SpeechLabel.transform.rotation = new Quaternion(0,0,0,0);
+                SpeechBubble.transform.rotation = Quaternion.identity;
+                SpeechLabel.transform.rotation = Quaternion.identity;
             }
             sideMultiplier = 1;
         }

@@ -107,6 +107,7 @@ public class MultiplayerManager : ManagerBase<MultiplayerManager> {
 	}
 
 	public void battleEnd(bool isVictory, bool isRanked) {
+		m_battleId = null;
 		endMultiplayer(isVictory, isRanked);
 		var _data = new System.Collections.Generic.Dictionary<string, object>();
 		_data.Add("ranked", isRanked);
@@ -177,7 +178,7 @@ public class MultiplayerManager : ManagerBase<MultiplayerManager> {
 		if (!isInBattle()) {
 			Challenge challengePacket = (Challenge)i_packet;
 			UserSummary l_user = SocialManager.Instance().GetFriend(challengePacket.challengeUser);
-			PopupPanel.Instance.showYesNoPanel(LocalizationMan.Instance().GetValue("mp_duel_title"), () => {
+			if (l_user != null) PopupPanel.Instance.showYesNoPanel(LocalizationMan.Instance().GetValue("mp_duel_title"), () => {
 				challenge(challengePacket.challengeUser);
 			}, null,LocalizationMan.Instance().GetValue("mp_duel_desc", l_user.name), LocalizationMan.Instance().GetValue("mp_duel_yes_btn"), LocalizationMan.Instance().GetValue("mp_duel_no_btn")
 			);

@@ -13,6 +13,7 @@ using Telsalia.Gram.Tower.Framework.ComLayer.Connection;
 using Telsalia.Gram.Tower.Framework.ComLayer.Lib;
 using Telsalia.Gram.Tower.Framework.Data;
 using Telsalia.Gram.Tower.Framework.LocalBackend;
+using Telsalia.Gram.Tower.Framework.Tools;
 
 namespace GameServerStandIn
 {
@@ -245,7 +246,7 @@ namespace GameServerStandIn
 
 		private void pair(string i_kind, Client i_first, Client i_second)
 		{
-			string l_roomId = Guid.NewGuid().ToString("N").Substring(0, 15);
+			string l_roomId = (string)ObjectId.NewObjectId();
 			MultiplayerManager.Friendly l_friendly = new MultiplayerManager.Friendly();
 			l_friendly.roomId = l_roomId;
 			MultiplayerManager.Ranked l_ranked = new MultiplayerManager.Ranked();

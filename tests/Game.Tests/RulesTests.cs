@@ -86,6 +86,8 @@ public class RulesTests {
 		Assert.Equal(new[] { l_hitter, l_threat }, new AI(l_self, l_foes, l_dice, null, null).pickCard());
 		l_threat.setHp(10);
 		Assert.Equal(new[] { l_healer, l_threat }, new AI(l_self, l_foes, l_dice, null, null).pickCard());
+		Card[] l_deadFoes = { l_foes[0], Make(0, EnumSkill.DAMAGE, 2, D.RED) };
+		Assert.Same(l_deadFoes[0], new AI(l_self, l_deadFoes, l_dice, null, null).pickCard()[1]);
 
 		l_hitter.addSlot(EnumSkill.HEAL, 1, 4, 1f, new List<D> { D.GREEN });
 		Assert.Equal(new[] { l_dice[0], l_dice[2], l_dice[3] }, new AI(l_self, l_foes, l_dice, l_hitter, l_threat).pickFreeze());
@@ -171,6 +173,12 @@ public class RulesTests {
 		CardDO l_rare = l_craft.craftRandomCard(CraftManager.FABLE, 1);
 		Assert.Equal(CraftManager.FABLE, l_rare.m_type);
 		Assert.Equal(0.75, l_rare.m_multiplier, 3);
+		CraftingFloorDO l_floor = l_craft.getCraftingFloorStatus(CraftManager.FABLE);
+		l_floor.m_craftTargetLevel = 1;
+		l_floor.m_startTime = l_now - 60 * 1000L;
+		l_random.m_next = new Queue<int>(new[] { 99, 49, 0, 50, 50 });
+		l_craft.CompleteCardCraft(CraftManager.FABLE);
+		Assert.Empty(l_random.m_next);
 		typeof(TutorialManager).GetField("m_step", ANY).SetValue(TutorialManager.instance, TutorialManager.Step.TOWER_START);
 		l_random.m_next = new Queue<int>(new[] { 99 });
 		Assert.Equal(CraftManager.GREEK, Call(l_craft, "getType", CraftManager.GREEK, DataManager.GetCardDataByLevel(1)));

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Text;
 using GameServerStandIn;
 using Telsalia.Gram.Tower.Framework;
+using Telsalia.Gram.Tower.Framework.ComLayer;
+using Telsalia.Gram.Tower.Framework.ComLayer.Lib;
 using UnityEngine;
 using Xunit;
 
@@ -111,5 +113,16 @@ public class ShopSocialTests : IDisposable {
 		Until(() => GameHost.Do("click Challenge " + l_name).StartsWith("clicked") && MultiplayerManager.Instance().GetActiveChallenge() != null);
 		Assert.Equal(l_name, MultiplayerManager.Instance().GetActiveChallenge().name);
 		Until(() => l_other("screen", "challenges you to a duel"));
+
+		// The friend accepts; when it leaves the friendly battle, this player wins and can be challenged again.
+		Until(() => l_other("click Accept", "clicked"));
+		Until(() => Battle.instance != null && (Battle.instance.state == Battle.STATE.HOME_SELECTCARD || Battle.instance.state == Battle.STATE.VISITOR_SELECTCARD));
+		m_other.Kill();
+		Until(() => Shows(LocalizationMan.Instance().GetValue("battle_win_title")));
+		GameHost.Do("click " + LocalizationMan.Instance().GetValue("battle_win_btn"));
+		PacketRouter l_router = new PacketRouter();
+		l_router.route(new ComTicket(null, null, null) { Response = new Packet(new MultiplayerManager.Challenge { challengeUser = "not-a-friend" }) });
+		l_router.route(new ComTicket(null, null, null) { Response = new Packet(new MultiplayerManager.Challenge { challengeUser = SocialManager.Instance().GetFriends()[0].userId }) });
+		Until(() => Shows(l_name + " challenges you to a duel"));
 	}
 }

@@ -65,6 +65,10 @@ public class TowerTests : IDisposable {
 		GameHost.Do("drag 240,100 240,600");
 		Play.Pass(1f);
 		Assert.NotEqual(l_y, Camera.main.transform.position.y);
+		// The camera stands at its limit, so a drag that ends on a trigger and holds still there is no tap.
+		Vector3 l_battle = Camera.main.WorldToScreenPoint(GameObject.Find("Battle").transform.position);
+		GameHost.Do("drag " + (int)l_battle.x + "," + ((int)l_battle.y - 40) + " Battle");
+		Assert.False(BattleSelectionPanel.Instance.IsOpen());
 
 		Tap("EnchantFable");
 		Play.Click(Text("craft_btn").Replace("{0}", "1"));
