@@ -73,9 +73,9 @@ namespace Telsalia.Gram.Tower.Framework.ComLayer
 				// Create a Response
 				if (i_ticket.SuccessCallback != null)
 				{
-					Type djt = m_responseMap[response.h];
+					Type responseType = m_responseMap[response.h];
 					var jr = new JsonReader(response.d);
-					var responseObj = (BaseResponse) jr.Read(djt, false);
+					var responseObj = (BaseResponse) jr.Read(responseType, false);
 					
 					i_ticket.SuccessCallback (responseObj);
 				} else {
