@@ -161,12 +161,12 @@ namespace Telsalia.Gram.Tower.Framework.ComLayer
 			{
 				if (_connection != null)
 				{
-					List<PacketCallback> odlQueue = _connection.Destroy ();
+					List<PacketCallback> oldQueue = _connection.Destroy ();
 					var newQueue = new List<PacketCallback>();
 
 					// Go through and check each item to see if it is able to be processed
 					// while we are offline.
-					foreach (PacketCallback i in odlQueue)
+					foreach (PacketCallback i in oldQueue)
 					{
 						Type t = _router.GetRequestTypeFromHandle(i.Request.h);
 						var policy = RequestAttribute.GetPolicy(t);
