@@ -108,7 +108,7 @@ public class Battle : MonoBehaviour {
 		
 		// Use this for initialization
 		void Start () {
-			bool silly = false;
+			bool isLowEndMali = false;
 			try {
 				int idx = SystemInfo.graphicsDeviceName.IndexOf("Mali");
 				if (idx > -1)
@@ -116,16 +116,16 @@ public class Battle : MonoBehaviour {
 					// Reads the three characters that follow "Mali" and one separator, e.g.
 					// "Mali-400" gives 400. A non-numeric or short suffix throws and is treated as
 					// not matching.
-					int fmalidev = Convert.ToInt32(SystemInfo.graphicsDeviceName.Substring(idx + 5, 3));
+					int maliModel = Convert.ToInt32(SystemInfo.graphicsDeviceName.Substring(idx + 5, 3));
 					// Devices at or below 450 get the glow effect switched off; all others render
 					// it at quarter resolution.
-					silly = fmalidev <= 450;             
+					isLowEndMali = maliModel <= 450;             
 				}
 			} catch (Exception e) {
-				silly = false;
+				isLowEndMali = false;
 			}
 			
-			if (silly) {
+			if (isLowEndMali) {
 				GetComponent<Glow11.Glow11>().enabled = false;
 			} else {
 				GetComponent<Glow11.Glow11>().rerenderResolution = Glow11.Resolution.Quarter;
@@ -832,7 +832,7 @@ public class Battle : MonoBehaviour {
 
 				string emoticon = ai.getEmoteResponse(s);
 				if(!emoticon.Equals("none")) {
-					LeanTween.delayedCall( (0.4f+(float)UnityEngine.Random.value)/2, delegate () {
+					LeanTween.delayedCall( (0.4f+UnityEngine.Random.value)/2, delegate () {
 						Emote.Instance.recieveEmoticon(emoticon);
 					});
 				}
