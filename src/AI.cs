@@ -114,8 +114,7 @@ public class AI
     public string getEmoteResponse(string i_msg)
     {
         // Replies to about 75% of emotes. The rest, and any unknown code, return "none".
-        float w = UnityEngine.Random.value;
-        if (w <= 0.75f)
+        if (UnityEngine.Random.value <= 0.75f)
         {
             switch (i_msg)
             {
@@ -276,7 +275,7 @@ public class AI
         float hpMax = 0;
 
         // Starting at -1 makes the first alive card the max-damage card even with 0 damage.
-        float gydDmg = -1;
+        float selfSingleMaxDmg = -1;
 
 
         foreach (Card i in m_selfCards)
@@ -291,9 +290,9 @@ public class AI
                     selfCardHealPot += getCardHealPotential(i);
                 }
 
-                if (getCardDamagePotential(i) > gydDmg)
+                if (getCardDamagePotential(i) > selfSingleMaxDmg)
                 {
-                    gydDmg = getCardDamagePotential(i);
+                    selfSingleMaxDmg = getCardDamagePotential(i);
                     selfSingleMaxDmgCard = i;
                 }
             }
