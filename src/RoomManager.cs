@@ -246,7 +246,7 @@ public class Room
     {
         users.Remove(i_packet.userId);
         userVars.Remove(i_packet.userId);
-        notiftLeaveL(i_packet.userId);
+        notifyLeaveL(i_packet.userId);
     }
 
     private void setRoomVar(RoomMessage i_packet)
@@ -304,7 +304,7 @@ public class Room
         }
     }
 
-    private void notiftLeaveL(string i_user)
+    private void notifyLeaveL(string i_user)
     {
         if (m_leaveL != null)
         {
