@@ -113,17 +113,17 @@ public class Dice : MonoBehaviour
 		/// Offsets from the last target angle around the x axis, so it assumes roll or show set
 		/// originalRotation.
 		/// </summary>
-		internal void brace (float p)
+		internal void brace (float angleOffset)
 		{
-		transform.rotation=Quaternion.AngleAxis(originalRotation+p,Vector3.right);
+		transform.rotation=Quaternion.AngleAxis(originalRotation+angleOffset,Vector3.right);
 		}
 
-		internal void show (int p)
+		internal void show (int side)
 		{
-				targetSide = p;
-				transform.rotation = Quaternion.AngleAxis(60 * p, Vector3.right);
+				targetSide = side;
+				transform.rotation = Quaternion.AngleAxis(60 * side, Vector3.right);
 		// Unlike rollTo this stores the plain angle, without the extra spins.
-		originalRotation=60*p;
+		originalRotation=60*side;
 		}
 
 		public void blink (float time)
