@@ -46,10 +46,10 @@ public class InitSequence : MonoBehaviour {
 	}
 
     void validateState() {
-        string m_userId = Context.Instance().Get(Context.USERID);
-        userCheck = m_userId != null && !m_userId.Equals(string.Empty);
-        UserDO m_user = Context.Instance().Get<UserDO>(Context.USERDATA);
-        userDataCheck = m_user != null && m_user.m_id != null && m_user.m_id.Equals(m_userId);
+        string userId = Context.Instance().Get(Context.USERID);
+        userCheck = userId != null && !userId.Equals(string.Empty);
+        UserDO user = Context.Instance().Get<UserDO>(Context.USERDATA);
+        userDataCheck = user != null && user.m_id != null && user.m_id.Equals(userId);
         dataCheck = Context.Instance().Get(Context.ARTDATA, typeof(System.Collections.Generic.List<ArtworkData>)) != null && Context.Instance().Get(Context.CARDDATA, typeof(System.Collections.Generic.List<CardData>)) != null && Context.Instance().Get(Context.SKILLDATA, typeof(System.Collections.Generic.List<SkillData>)) != null;
     }
 
@@ -59,11 +59,11 @@ public class InitSequence : MonoBehaviour {
                 if (userDataCheck) {
                     if (TRACK_USER) {
                         TRACK_USER = false;
-                        UserDO _user = Context.Instance().Get<UserDO>(Context.USERDATA);
-                        System.Collections.Generic.Dictionary<string, string> m_eventData = new System.Collections.Generic.Dictionary<string, string>();
-                        m_eventData.Add("userID", _user.m_id);
+                        UserDO user = Context.Instance().Get<UserDO>(Context.USERDATA);
+                        System.Collections.Generic.Dictionary<string, string> eventData = new System.Collections.Generic.Dictionary<string, string>();
+                        eventData.Add("userID", user.m_id);
                         try {
-                            Adjust.trackEvent("ADJUST_EVENT_TOKEN", m_eventData);
+                            Adjust.trackEvent("ADJUST_EVENT_TOKEN", eventData);
                         } catch (System.Exception) {
                             UnityEngine.Debug.LogError("ADJUST failed to track event.");
                         }
@@ -102,22 +102,19 @@ public class InitSequence : MonoBehaviour {
 
     void setStaticDataMessage() {
         if (Display != null) {
-            string msg = LocalizationMan.Instance().GetValue("static_sata_message");
-            Display.text = msg;
+            Display.text = LocalizationMan.Instance().GetValue("static_sata_message");
         }
     }
 
     void setUserDataMessage() {
         if (Display != null) {
-            string msg = LocalizationMan.Instance().GetValue("user_data_message");
-            Display.text = msg;
+            Display.text = LocalizationMan.Instance().GetValue("user_data_message");
         }
     }
 
     void setRegisterMessage() {
         if (Display != null) {
-            string msg = LocalizationMan.Instance().GetValue("register_message");
-            Display.text = msg;
+            Display.text = LocalizationMan.Instance().GetValue("register_message");
         }
     }
 
