@@ -132,8 +132,7 @@ public class CameraController : MonoBehaviour {
             } else {
                 yCoord = Mathf.Max(9f, Mathf.Min(32f, transform.position.y + accumulatedMovement));
             }
-            Vector3 newPos = new Vector3(transform.position.x, yCoord, transform.position.z);
-            transform.position = newPos;
+            transform.position = new Vector3(transform.position.x, yCoord, transform.position.z);
         }
     }
 }
