@@ -124,7 +124,7 @@ public class TestGUI : MonoBehaviour
 						// again, and hiding the list keeps any partial picks.
 						activeDeck.Add(card.m_id);
 						
-						if(activeDeck.Count == 3)
+						if(activeDeck.Count == DeckManagementPanel.DECK_SIZE)
 						{
 							DeckManager.Instance().SetActiveCards(activeDeck);
 							// A new list is made rather than clearing, so the list just passed to
