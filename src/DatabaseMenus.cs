@@ -9,7 +9,7 @@ public class DatabaseMenus : EditorWindow {
 	}
 
 	[MenuItem("Armory/UserInfo/Calculate Decks", false, 2)]
-	public static void ReleaseChestsCreateMenu() {
+	public static void CalculateDecksCreateMenu() {
 		EditorUtility.DisplayDialog("Calculate Decks!", "User deck and floorSelected will be set according to its deckList population.\n\nPlease, select mongo before continuing.", "Ok");
 		
 		for (int i=0; i<2; i++) {
