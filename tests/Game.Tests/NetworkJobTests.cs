@@ -100,7 +100,7 @@ public class NetworkJobTests : IDisposable {
 			.All(l => i_theirs.Contains((l.StartsWith("home") ? "away" : "home") + l.Substring(4, l.IndexOf(" | ") - 4) + " | "));
 	}
 
-	// Job 8: two players queue for a ranked match and meet in one room; both see the rival's cards; each plays a turn
+	// Two players queue for a ranked match and meet in one room; both see the rival's cards; each plays a turn
 	// (card and dice mirrored on the other host) that passes to the other; the rival leaves, so this player wins,
 	// collects rewards and sees the rank panel.
 	[Fact]
@@ -135,7 +135,7 @@ public class NetworkJobTests : IDisposable {
 		Assert.Equal(1, SeasonManager.Instance().GetCurrentSeason().m_battleCount);
 	}
 
-	// Job 10: a player links Facebook; a friend links too and sees that player offline (no challenge); on a new
+	// A player links Facebook; a friend links too and sees that player offline (no challenge); on a new
 	// device the first player's Facebook account finds the existing account, which the device takes over.
 	[Fact]
 	public void FacebookLinkShowsFriendsAndTakesOverAnAccount() {
@@ -173,7 +173,7 @@ public class NetworkJobTests : IDisposable {
 		Assert.Equal(l_name, UserManager.Instance().GetProfile().m_name);
 	}
 
-	// Job 11: a local copy that drifted from the server's is replaced by the server's on a sync.
+	// A local copy that drifted from the server's is replaced by the server's on a sync.
 	[Fact]
 	public void SyncBringsBackTheServersCopy() {
 		Device();
@@ -186,7 +186,7 @@ public class NetworkJobTests : IDisposable {
 		Play.Shows("ResDisplaySALT");
 	}
 
-	// Job 16: a server whose oldest accepted version is above the client's asks for an update (in a second host, as
+	// A server whose oldest accepted version is above the client's asks for an update (in a second host, as
 	// the flag stays raised for the process).
 	[Fact]
 	public void OldClientIsAskedToUpdate() {
@@ -195,7 +195,7 @@ public class NetworkJobTests : IDisposable {
 		OtherUntil("screen", Play.Text("new_version_desc"));
 	}
 
-	// Job 20: the game's events reach the analytics port as JSON lines (the server stand-in prints them).
+	// The game's events reach the analytics port as JSON lines (the server stand-in prints them).
 	[Fact]
 	public void AnalyticsEventsReachTheAnalyticsPort() {
 		StringWriter l_out = new StringWriter();

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Jobs 1 and 7 played through GameHost as a player types them, against the server stand-in on loopback.
+// A new player's start and a solo battle played through GameHost as a player types them, against the server stand-in on loopback.
 public class StartTests : IDisposable {
 
 	readonly GameServer m_server;
@@ -20,7 +20,7 @@ public class StartTests : IDisposable {
 		m_server.Stop();
 	}
 
-	// Job 1: a new player registers, is refused a too short name, picks a hero and lands in that hero's tower.
+	// A new player registers, is refused a too short name, picks a hero and lands in that hero's tower.
 	[Fact]
 	public void NewPlayerReachesTheTowerHome() {
 		StartToHome("Witch", LoadSceneManager.WITCH);
@@ -49,7 +49,7 @@ public class StartTests : IDisposable {
 		}
 	}
 
-	// Job 7: a solo battle from the home: pick cards, flick the dice twice, hold dice, the AI's turns, game over,
+	// A solo battle from the home: pick cards, flick the dice twice, hold dice, the AI's turns, game over,
 	// rewards on a win, back home.
 	[Fact]
 	public void SoloBattleIsPlayedToItsEnd() {

@@ -5,7 +5,7 @@ using Telsalia.Gram.Tower.Framework;
 using UnityEngine;
 using Xunit;
 
-// Jobs 3, 4, 13 and 18 played from the start through GameHost, the tutorial switched off.
+// The tower home, crafting, the settings and the debug GUI played from the start through GameHost, the tutorial switched off.
 public class TowerTests : IDisposable {
 
 	readonly GameServer m_server = Play.Serve("tower");
@@ -38,7 +38,7 @@ public class TowerTests : IDisposable {
 		UIPanel<T>.Instance.Hide();
 	}
 
-	// Job 3: every trigger opens its panel, a drag scrolls the camera, the craft timer counts, resources show.
+	// Every trigger opens its panel, a drag scrolls the camera, the craft timer counts, resources show.
 	[Fact]
 	public void TowerHomeWorks() {
 		Assert.Equal("ResDisplaySALT: 100", Line("ResDisplaySALT"));
@@ -78,7 +78,7 @@ public class TowerTests : IDisposable {
 		Play.Shows("CraftTimeFABLE: " + Text("memory_ready"), 5f);
 	}
 
-	// Job 4: a craft takes its costs, a locked level and a second craft are refused, salt finishes it, the card is added.
+	// A craft takes its costs, a locked level and a second craft are refused, salt finishes it, the card is added.
 	[Fact]
 	public void CraftingACard() {
 		int l_cards = DeckManager.Instance().GetCards().Count;
@@ -104,7 +104,7 @@ public class TowerTests : IDisposable {
 		Assert.False(RewardsView.Instance.IsOpen());
 	}
 
-	// Job 13: the sound switches mute the effects and stop the music; the language list turns the panel Spanish.
+	// The sound switches mute the effects and stop the music; the language list turns the panel Spanish.
 	[Fact]
 	public void SettingsSwitchSoundAndLanguage() {
 		Play.Click("Show Settings");
@@ -127,7 +127,7 @@ public class TowerTests : IDisposable {
 		Play.Shows("Música: sí");
 	}
 
-	// Job 18: the debug GUI opens and its buttons act.
+	// The debug GUI opens and its buttons act.
 	[Fact]
 	public void TestGuiButtons() {
 		Play.Click("Show Test GUI");
