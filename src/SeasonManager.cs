@@ -157,7 +157,7 @@ public class SeasonManager: ManagerBase<SeasonManager>
         }
         else
         {
-            newSeason.m_rank = 25;
+            newSeason.m_rank = RankDescPanel.LOWEST_RANK;
         }
         
         newSeason.m_battleCount = 0;
@@ -170,7 +170,7 @@ public class SeasonManager: ManagerBase<SeasonManager>
     {
         int ret = i_lastSeason.m_rank;
 
-        ret =  Math.Min((int)Math.Floor(1 + 2 * Math.Sqrt(ret * 7)), 25);
+        ret =  Math.Min((int)Math.Floor(1 + 2 * Math.Sqrt(ret * 7)), RankDescPanel.LOWEST_RANK);
         return ret;
     }
 
