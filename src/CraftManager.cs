@@ -123,10 +123,10 @@ public class CraftManager : ManagerBase<CraftManager> {
                         Server.Instance().Request(request, this.OnCardCraftResponse, this.OnException);
                         ManagerBase<NotificationManager>.Instance().SetCardCraft(i_typeKey, Time.CurrentTimeInMillis() + (1000 * data.craftTime));
 
-						Dictionary<string, object> data_1 = new Dictionary<string,object>();
-						data_1.Add("type", i_typeKey);
-						data_1.Add("level", i_level);
-						Analytics.sendEvent("crafting.craft", data_1);
+						Dictionary<string, object> paramMap = new Dictionary<string,object>();
+						paramMap.Add("type", i_typeKey);
+						paramMap.Add("level", i_level);
+						Analytics.sendEvent("crafting.craft", paramMap);
 						
 						TutorialManager.ping (TutorialManager.Ping.ENCHANT);
 
@@ -183,9 +183,9 @@ public class CraftManager : ManagerBase<CraftManager> {
 
                     UniRate.Instance.LogEvent(true);
 
-                    Dictionary<string, object> data_1 = new Dictionary<string, object>();
-                    data_1.Add("type", request.type);
-                    Analytics.sendEvent("crafting.complete", data_1);
+                    Dictionary<string, object> paramMap = new Dictionary<string, object>();
+                    paramMap.Add("type", request.type);
+                    Analytics.sendEvent("crafting.complete", paramMap);
                 }
                 else
                 {
@@ -269,7 +269,7 @@ public class CraftManager : ManagerBase<CraftManager> {
 		int slot1_skill_level = DataManager.GetCardDataByLevel(newCard.m_level).slot1level;
 		if(slot1_skill_level > 0)
 		{
-			newCard.m_skills.Add(createRandomSkill(slot1_skill_level, commonCard, 100));
+			newCard.m_skills.Add(createRandomSkill(slot1_skill_level, commonCard, (int)EnumSkill.BASIC_ATTACK));
 		}
 
 		int slot2_skill_level = DataManager.GetCardDataByLevel(newCard.m_level).slot2level;
@@ -321,9 +321,9 @@ public class CraftManager : ManagerBase<CraftManager> {
                 request.type = this.m_activeFinish;
                 request.saltAmt = salt;
                 Server.Instance().Request(request, this.OnFinishWithSaltResponse, this.OnException);
-                Dictionary<string, object> data_1 = new Dictionary<string, object>();
-                data_1.Add("salt", salt);
-                Analytics.sendEvent("crafting.finishWithSalt", data_1);
+                Dictionary<string, object> paramMap = new Dictionary<string, object>();
+                paramMap.Add("salt", salt);
+                Analytics.sendEvent("crafting.finishWithSalt", paramMap);
             }
             else
             {
@@ -452,18 +452,18 @@ public class CraftManager : ManagerBase<CraftManager> {
         DisenchantCardRes response = (DisenchantCardRes)i_resp;
         if (response.success)
         {
-            long goldAmt = ManagerBase<ResourceManager>.Instance().GetResource("SALT");
-            long goldAntes = response.resources.m_resourceMap["SALT"];
-            long uqAmt = 0, uqAntes = 0;
+            long saltBefore = ManagerBase<ResourceManager>.Instance().GetResource("SALT");
+            long saltAfter = response.resources.m_resourceMap["SALT"];
+            long uqBefore = 0, uqAfter = 0;
             if (!CraftManager.COMMON.Equals(response.type))
             {
-                uqAmt = ManagerBase<ResourceManager>.Instance().GetResource(response.type);
-                uqAntes = response.resources.m_resourceMap[response.type];
+                uqBefore = ManagerBase<ResourceManager>.Instance().GetResource(response.type);
+                uqAfter = response.resources.m_resourceMap[response.type];
             }
 
-            if ((goldAntes - goldAmt) > 0 || (uqAntes - uqAmt) > 0)
+            if ((saltAfter - saltBefore) > 0 || (uqAfter - uqBefore) > 0)
             {
-                RewardsView.Instance.Show(response.type, (int)(uqAntes - uqAmt), (int)(goldAntes - goldAmt), null);
+                RewardsView.Instance.Show(response.type, (int)(uqAfter - uqBefore), (int)(saltAfter - saltBefore), null);
             }
 
             ManagerBase<DeckManager>.Instance().UpdateCards(response.cards);
@@ -532,7 +532,7 @@ public class CraftManager : ManagerBase<CraftManager> {
 		List<EnumSkill> skillTypes = DataManager.GetUniqueSkillTypes();
         if (i_type == 0)
         {
-            while(newSkill.m_type == 0 || newSkill.m_type == 100)
+            while(newSkill.m_type == 0 || newSkill.m_type == (int)EnumSkill.BASIC_ATTACK)
             {
                 newSkill.m_type = (int)skillTypes[_random.Next(skillTypes.Count)];
             }
