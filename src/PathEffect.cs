@@ -13,7 +13,7 @@ class PathEffect : MonoBehaviour {
 		Card targetCard;
 		bool isContact=false;
 		Card main;
-		int ramdomizer;
+		int randomPhase;
 		
 		private void Start(){
 		
@@ -32,7 +32,7 @@ class PathEffect : MonoBehaviour {
 				animate = true;
 				LeanTween.delayedCall (1.5f, destroy);
 				// Random phase so several paths do not spiral in sync.
-				ramdomizer = Random.Range (0, 360);
+				randomPhase = Random.Range (0, 360);
 		}
 
 		private void destroy ()
@@ -48,8 +48,8 @@ class PathEffect : MonoBehaviour {
 						for (int c = 0; c < particleCount; c++) {
 								// Each particle sits on a circle of radius around the curve, phase
 								// stepping waveLength radians per index.
-								offset.x = Mathf.Sin (c * waveLength + ramdomizer) * radius;
-								offset.y = Mathf.Cos (c * waveLength + ramdomizer) * radius;
+								offset.x = Mathf.Sin (c * waveLength + randomPhase) * radius;
+								offset.y = Mathf.Cos (c * waveLength + randomPhase) * radius;
 								// Progress t is elapsed over total lifetime, 0 at birth and 1 at
 								// death, so each particle travels the curve over its life.
 								particles [c].position = transform.InverseTransformPoint (getPos (start, startController, targetController, target, (particles [c].startLifetime - particles [c].lifetime) / particles [c].startLifetime) + offset);
