@@ -28,7 +28,7 @@ public class Audio : ManagerBase<Audio> {
 			m_ambientClips[i] = new AudioClip();
 			m_ambientClips[i].name = "AMBIENT_" + i;
 		}
-		OnSoudSettingsUpdated();
+		OnSoundSettingsUpdated();
 	}
 
 	public void PlayEffect(Effect i_effect) {
@@ -61,7 +61,7 @@ public class Audio : ManagerBase<Audio> {
 		updateAmbient();
 	}
 
-	public void OnSoudSettingsUpdated() {
+	public void OnSoundSettingsUpdated() {
 		m_effects.mute = !Settings.Instance().IsSndEffectsEnabled();
 		updateAmbient();
 	}

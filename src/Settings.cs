@@ -43,7 +43,7 @@ public class Settings : ManagerBase<Settings>
     public void SetSndAmbient(bool i_switch)
     {
         m_settings.snd_ambient = i_switch;
-        Audio.Instance().OnSoudSettingsUpdated();
+        Audio.Instance().OnSoundSettingsUpdated();
         updateSettings();
     }
 
@@ -55,7 +55,7 @@ public class Settings : ManagerBase<Settings>
     public void SetSndEffects(bool i_switch)
     {
         m_settings.snd_effects = i_switch;
-        Audio.Instance().OnSoudSettingsUpdated();
+        Audio.Instance().OnSoundSettingsUpdated();
         updateSettings();
     }
 
