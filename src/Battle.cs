@@ -833,7 +833,7 @@ public class Battle : MonoBehaviour {
 				string emoticon = ai.getEmoteResponse(s);
 				if(!emoticon.Equals("none")) {
 					LeanTween.delayedCall( (0.4f+UnityEngine.Random.value)/2, delegate () {
-						Emote.Instance.recieveEmoticon(emoticon);
+						Emote.Instance.receiveEmoticon(emoticon);
 					});
 				}
 			}

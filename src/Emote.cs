@@ -36,7 +36,7 @@ public class Emote : MonoBehaviour {
 	/// <summary>
 	/// Only the away side shows received emoticons, so initAway must run before this.
 	/// </summary>
-	public void recieveEmoticon(string i_type){
+	public void receiveEmoticon(string i_type){
 		EmoticonType type = getType (i_type);
 		emoticonAway.SetEmoticon (type);
 	}

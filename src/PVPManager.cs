@@ -223,7 +223,7 @@ class PVPManager
         switch ((CUSTOMROOMMESSAGE)type)
         {
             case CUSTOMROOMMESSAGE.EMOTE:
-                Emote.Instance.recieveEmoticon(action);
+                Emote.Instance.receiveEmoticon(action);
                 break;
             case CUSTOMROOMMESSAGE.PASSTURN:
                 Battle.instance.passTurn();
